@@ -1,0 +1,11 @@
+using NotesFactory.UIForm;
+namespace LicenseCheck
+{
+    class LicenseGuard
+    {
+        static bool isLicensed = false;
+        internal static void Check()
+        {
+        }
+    }
+}

@@ -1,0 +1,808 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using log4net;
+using System.Runtime.InteropServices;
+using System.Reflection;
+using System.Configuration;
+using System.IO;
+using Domino;
+using Microsoft.Win32;
+
+
+namespace Split_NSF
+{
+    /// <summary>
+    /// Carries a view name and its database as one object, since a background worker accepts a
+    /// single argument.
+    /// </summary>
+    class bgclass
+    {
+        public string p_strKey;
+        public NotesDatabase p_objNotesDB;
+    }
+
+    class RegisterDomino
+    {
+        #region declaration
+
+        private string m_TmpviewName;
+        private string m_ViewName;
+        private static NotesSession m_objNotesSession = null;
+        /// <summary>
+        /// Set in the worker's finally block, so it turns true whether the view lookup succeeded or
+        /// failed.
+        /// </summary>
+        bool isdone = false;
+        bool isadd;
+        BackgroundWorker m_bggetview;
+        #endregion
+        /// <summary>
+        /// Function gets called once to register the required DLL.
+        /// Returns True if success else False.
+        /// </summary>
+        /// <returns></returns>
+        internal bool LoadDLLOnce()
+        {
+            // Starts true and is only cleared on a failed lookup, so an exception caught below
+            // still returns true.
+            bool retValue = true;
+            string sNotesVersion = string.Empty;
+            try
+            {
+                sNotesVersion = ReadRegistry();
+                // An empty version means no client registration was found, so no assembly load is
+                // tried.
+                if ((sNotesVersion) != "")
+                {
+                    m_objNotesSession = LoadDominoAssembly(sNotesVersion);
+                }
+                // Fails when either the registry gave no version or the session could not be
+                // created.
+                if ((m_objNotesSession == null) || (sNotesVersion == ""))
+                {
+                    retValue = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error("RegisterDomino -> LoadDLLOnce()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+            }
+            return retValue;
+        }
+
+        //Get Folder ID
+
+        public string ReturnFolderID(string p_strKey, NotesDatabase p_objNotesDB)
+        {
+            NotesView objNView = null;
+            try
+            {
+                if (p_objNotesDB != null)
+                {
+                    try
+                    {
+
+                        // GetView throws or returns null for a missing view; both cases yield a
+                        // null result below.
+                        objNView = p_objNotesDB.GetView(p_strKey);
+                    }
+                    catch (Exception ex)
+                    {
+                        Message.objLogFile.Error("RegisterDomino -> ReturnFolderID()->GetView -> " + ex.Message);
+                        Message.objLogFile.Error(ex.StackTrace);
+                        p_strKey = null;
+                    }
+                }
+
+
+                // A null view means the name is not in this database, so null tells callers to
+                // skip it.
+                if (objNView == null)
+                {
+                    p_strKey = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error("ReturnFolderID()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+                p_strKey = null;
+            }
+            // Returns the name that was passed in, not a view ID, and null whenever the view is
+            // absent.
+            return p_strKey;
+        }
+
+        #region Background Worker
+
+        void bggetview_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            try
+            {
+                string result = (string)e.Result;
+                // Both the worker result and the field must be non-empty, otherwise the stored
+                // view name is cleared.
+                if (!string.IsNullOrEmpty(result) && !string.IsNullOrEmpty(m_TmpviewName))
+                {
+                    m_ViewName = m_TmpviewName;
+                }
+                else
+
+                    m_ViewName = null;
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error("bggetview_RunWorkerCompleted()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+            }
+
+        }
+
+        void bggetview_DoWork(object sender, DoWorkEventArgs e)
+        {
+            bgclass bg = (bgclass)e.Argument;
+
+            NotesView objNView = null;
+            try
+            {
+                if (bg.p_objNotesDB != null)
+                {
+                    try
+                    {
+
+                        // Errors here are only logged; the view stays null and is reported as a
+                        // null result.
+                        objNView = bg.p_objNotesDB.GetView(bg.p_strKey);
+                    }
+                    catch (Exception ex)
+                    {
+                        Message.objLogFile.Error("RegisterDomino -> ReturnFolderID()->GetView -> " + ex.Message);
+                        Message.objLogFile.Error(ex.StackTrace);
+
+                    }
+                }
+
+                if (objNView != null)
+                {
+                    // Written on the worker thread and read back on completion.
+                    m_TmpviewName = objNView.Name.ToString();
+                }
+                else
+                    m_TmpviewName = null;
+                e.Result = m_TmpviewName;
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error("ReturnFolderID()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+                m_TmpviewName = null;
+            }
+            finally
+            {
+                isdone = true;
+            }
+
+        }
+        #endregion
+        //Select All folder in Notes Database
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="p_ObjDB"></param>
+        /// <returns></returns>
+        public ArrayList GetALLFolders(NotesDatabase p_ObjDB)
+        {
+            ArrayList m_Attlist = new ArrayList();
+            object[] views = null;
+
+            //Adding Default Folder ID into Arraylist.
+            Message.objLogFile.Debug("getting Default Folder");
+            string strViewID = null;
+
+            /// For ALL
+            strViewID = ReturnFolderID("($All)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+
+            strViewID = null;
+
+
+            //For Sent
+            strViewID = ReturnFolderID("($Sent)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+
+            strViewID = null;
+
+            //For Deleted Items
+            strViewID = ReturnFolderID("($Trash)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+
+            //For Inbox
+            strViewID = ReturnFolderID("($Inbox)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+
+
+            //For Junk Mail
+            strViewID = ReturnFolderID("($JunkMail)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+            //For Drafts
+            strViewID = ReturnFolderID("($Drafts)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+                       //For Meetings
+            strViewID = ReturnFolderID("($Meetings)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+            //For Contacts
+            strViewID = ReturnFolderID("($People)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+            //For Task
+            strViewID = ReturnFolderID("($ToDo)", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+            //For member of  contact
+            strViewID = ReturnFolderID("My Contacts", p_ObjDB);
+
+            if (strViewID != null)
+            {
+                m_Attlist.Add(strViewID);
+            }
+            strViewID = null;
+
+
+            Message.objLogFile.Debug("getting Default Folder Complete");
+            try
+            {
+                if (p_ObjDB != null)
+                {
+                    // Views come back from COM as an object array; any other shape leaves views
+                    // null and the loop is skipped.
+                    views = p_ObjDB.Views as object[];
+                }
+
+                if (views != null)
+                {
+                    foreach (Object folder in views)
+                    {
+                        // Each pass frees the thread's COM cache and forces a collection, so
+                        // wrappers from earlier views do not build up over a long list.
+                        Marshal.ReleaseThreadCache();
+                        GC.Collect();
+                        NotesView m_objView = null;
+                        try
+                        {
+
+
+                            m_objView = folder as NotesView;
+                            // These views are skipped; "($All)" is already in the list from the
+                            // system folder probe.
+                            if (m_objView.Name.Contains("($Alarms)") || m_objView.Name.Contains("($All)"))
+                            {
+                                continue;
+                            }
+                            string views1 = m_objView.Name;
+
+                            /// Done for the two bizzare folders whuch were not being resturned by "IsFolder"
+                            if (m_objView != null)
+                            {
+                                // These two names are added directly because IsFolder does not
+                                // report them as folders.
+                                if (m_objView.Name == "(Recent Contacts)" || m_objView.Name == "My Contacts")
+                                {
+                                    if (!m_Attlist.Contains(m_objView.Name))
+                                    {
+                                        Message.objLogFile.Debug("\n\n\n Get View of= " + m_objView.Name);
+                                        m_Attlist.Add(m_objView.Name);
+                                    }
+                                }
+
+                                try
+                                {
+                                    if (m_objView != null && m_objView.IsFolder && !m_Attlist.Contains(m_objView.Name))
+                                    {
+                                        Message.objLogFile.Debug("\n\n\n Get View of= " + m_objView.Name);
+                                        strViewID = ReturnFolderID(m_objView.Name, p_ObjDB);
+
+                                        if (strViewID != null)
+                                        {
+                                            m_Attlist.Add(strViewID);
+                                        }
+                                        strViewID = null;
+                                    }
+                                }
+                                catch (Exception exce)
+                                {
+                                    Message.objLogFile.Error("************************* GetView()-> " + exce.Message);
+                                    Message.objLogFile.Error(exce.StackTrace);
+                                    // These two messages abort the whole scan and return an empty
+                                    // list rather than a partial one.
+                                    if (exce.Message.Contains("External component has thrown an exception.") || exce.Message.Contains(" Access to data denied"))
+                                    {
+                                        m_Attlist.Clear();
+                                        break;
+                                    }
+                                }
+                                
+                                try
+                                {
+                                    
+                                    // This second pass differs from the first only in also
+                                    // rejecting names that start with "($".
+                                    if (m_objView != null && m_objView.IsFolder && !m_objView.Name.StartsWith("($") && !m_Attlist.Contains(m_objView.Name))
+                                    {
+                                        Message.objLogFile.Debug("\n\n\n Get View of= " + m_objView.Name);
+                                        strViewID = ReturnFolderID(m_objView.Name, p_ObjDB);
+
+                                        if (strViewID != null)
+                                        {
+                                            m_Attlist.Add(strViewID);
+                                        }
+                                        strViewID = null;
+                                    }
+                                }
+                                catch (Exception exe)
+                                {
+                                    Message.objLogFile.Error("f_objView.IsFolder-1 -> :" + exe.Message);
+                                    Message.objLogFile.Error(exe.StackTrace);
+                                    if (exe.Message.Contains("External component has thrown an exception.") || exe.Message.Contains(" Access to data denied"))
+                                    {
+                                        m_Attlist.Clear();
+                                        break;
+                                    }
+                                }
+                                if (m_objView != null)
+                                {
+                                    m_objView = null;
+                                }
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Message.objLogFile.Debug("Inside catch block 1");
+                            if (p_ObjDB != null)
+                            {
+                                // Releases the caller's database object, and the list is cleared,
+                                // so one bad view empties the whole result.
+                                Marshal.ReleaseComObject(p_ObjDB);
+                                p_ObjDB = null;
+                            }
+                            // Taking extreme case if first view is not a correct view then list will return with no views.
+                            // If view wiil correct then getfolder error will skip or ignore that view.
+                            m_Attlist.Clear();
+                            Message.objLogFile.Error("getFolders-> [For Loop] :", ex);
+                        }
+                        finally
+                        {
+                            GC.Collect();
+                        }
+                    }
+
+
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any failure outside the loop also returns an empty list and releases the
+                // database.
+                m_Attlist.Clear();
+                if (p_ObjDB != null)
+                {
+                    Marshal.ReleaseComObject(p_ObjDB);
+                    p_ObjDB = null;
+                }
+
+                GC.Collect();
+                Message.objLogFile.Error("GetALLFolders()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+            }
+
+
+
+            // Holds names, not IDs; an empty list means none were found or the scan was aborted.
+            return m_Attlist;
+        }
+
+
+        //Assigning the Property for the System Folder
+
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="p_objth"></param>
+        /// <param name="p_putInFolder"></param>
+        public void InitFolderProperties(ref ThreadParam p_objth, ref string p_putInFolder)
+        {
+            String mapiValues = "";
+            string Miscellaneous = "";
+            string fol = p_objth.t_PutInFolder;
+
+            try
+            {
+                // A name in this set is a system folder. "My Contacts" appears twice in the set,
+                // which has no effect.
+                if (fol == "($Sent)" || fol == "($All)" || fol == "($Inbox)"
+                 || fol == "($Trash)" || fol == "($Journal)" || fol == "($JunkMail)"
+                 || fol == "($Drafts)" || fol == "($Meetings)" || fol == "($People)"
+                  || fol == "My Contacts" || fol == "My Contacts" || fol == "(Groups Calendars)"
+                 || fol == "(Rules)" || fol == "($Inbox-Categorized1)" || fol == "($MAPIUseContacts)"
+                 || fol=="($ToDo)")
+                {
+                    p_objth.t_isSystemFolder = true;
+                }
+                else
+                {
+                    p_objth.t_isSystemFolder = false;
+                }
+
+
+                // Determining proper MAPI Values depending on the Folder Type
+                if (p_objth.t_isSystemFolder)
+                {
+                    if (p_objth.t_PutInFolder == "My Contacts")
+                    {
+                        Miscellaneous = "My Contacts";
+                    }
+                    else
+                        Miscellaneous = p_objth.t_PutInFolder.Substring(2, p_objth.t_PutInFolder.Length - 3);
+
+                }
+
+                //Priority Enum defined in Conigartion File.
+                mapiValues = ConfigurationManager.AppSettings[Miscellaneous];
+
+                // Known system names are mapped back to their bracketed form. "Meetings" also
+                // forces the mapped value, and anything else uses the folder name for both.
+                switch (Miscellaneous)
+                {
+                    case "Sent":
+                        Miscellaneous = "($Sent)";
+                        break;
+                    case "All":
+                        Miscellaneous = "($All)";
+                        break;
+                    case "Inbox":
+                        Miscellaneous = "($Inbox)";
+                        break;
+                    case "Trash":
+                        Miscellaneous = "($Trash)";
+                        break;
+                    case "Journal":
+                        Miscellaneous = "($Journal)";
+                        break;
+                    case "JunkMail":
+                        Miscellaneous = "($JunkMail)";
+                        break;
+                    case "Drafts":
+                        Miscellaneous = "($Drafts)";
+                        break;
+                    case "Meetings":
+                        Miscellaneous = "($Meetings)";
+                        mapiValues = "($Meetings)";
+                        break;
+                    case "ToDo":
+                        Miscellaneous = "($ToDo)";
+                        break;
+                    case "Alarms":
+                        Miscellaneous = "($Alarms)";
+                        break;
+
+                    default:
+                        Miscellaneous = p_objth.t_PutInFolder;
+                        mapiValues = p_objth.t_PutInFolder;
+                        break;
+                }
+
+                Message.objLogFile.Debug(" outside switch");
+
+
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error("Register Domino -> GetALLFolders()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+
+
+            }
+            // Passed out even if an exception was caught, so a failure still hands back the last
+            // value computed.
+            p_putInFolder = mapiValues;
+        }
+
+
+        #region To create empty NSF file
+        /// <summary>
+        /// 
+        /// </summary>
+        /// <param name="p_fileName"></param>
+        /// <param name="p_strDstPath"></param>
+        /// <param name="p_strTemplate"></param>
+        /// <returns></returns>
+        public string createEmptyNSFfile(string p_fileName, string p_strDstPath, string p_strTemplate)
+        {
+            Message.objLogFile.Debug("\n\n " + p_fileName + "    " + p_strDstPath + "\n\n");
+            char lReplace = '\\';
+            NotesDatabase NSFdest = null;
+
+            try
+            {
+                // Backslashes are replaced before the extension is taken off, so a full path
+                // becomes one flat file name.
+                p_fileName = p_fileName.Replace(lReplace, '_');
+
+                p_fileName = Path.GetFileNameWithoutExtension(p_fileName);
+                p_fileName += ".nsf";
+
+
+                foreach (char c in Path.GetInvalidFileNameChars())
+                {
+                    //If we have invalid character
+                    p_fileName = p_fileName.Replace(c, '_');
+                }
+
+                int Count = 1;
+                String DsnNameCheck = "";
+                if (m_objNotesSession != null)
+                {
+                    string CurretServerString = "";
+
+                    // Only the "Names" template uses the personal address book template; every
+                    // other value uses the client's default mail template.
+                    if (p_strTemplate != "Names") { CurretServerString = m_objNotesSession.GetEnvironmentString("DefaultMailTemplate", true); }
+                    else { CurretServerString = "PERNAMES.NTF"; }
+
+
+
+
+                    try
+                    {
+                        // An empty server name opens the template from the local client; on
+                        // failure NSFdest stays null.
+                        NSFdest = m_objNotesSession.GetDatabase("", CurretServerString.Trim(), true);
+                    }
+                    catch (Exception ex)
+                    {
+                        Message.objLogFile.Error((DateTime.Now).ToString() + "SplitBySize    ->  createEmptyNSFfile   ->  " + ex.StackTrace + Environment.NewLine + ex.Message);
+                    }
+                }
+
+                // 255 - 5(For ".nsf" extension) = 250 character is the limit for the path dir.
+                if (p_strDstPath.Length > 252)
+                {
+                    p_strDstPath = p_strDstPath.Substring(0, 248);
+                    DsnNameCheck = p_strDstPath;
+                    p_strDstPath += ".nsf";
+
+                }
+
+                p_strDstPath = Path.Combine(p_strDstPath, p_fileName);
+
+                bool fileExist = File.Exists(p_strDstPath);
+                // Tries name(1), name(2) and so on until a file does not exist. From the second
+                // try on, the old "(n)" suffix is cut off first, so "a(1)" becomes "a(2)", not
+                // "a(1)(2)".
+                while (fileExist)
+                {
+                    string baseDir = Path.GetDirectoryName(p_strDstPath);
+                    string filename = Path.GetFileNameWithoutExtension(p_strDstPath);
+                    DsnNameCheck = Path.Combine(baseDir, filename);
+
+                    if (Count >= 2)
+                    {
+                        DsnNameCheck = DsnNameCheck.Substring(0, DsnNameCheck.LastIndexOf('('));
+                    }
+                    p_strDstPath = DsnNameCheck + "(" + Count.ToString() + ")";
+
+                    Count++;
+                    p_strDstPath += ".nsf";
+                    fileExist = File.Exists(p_strDstPath);
+
+                }
+
+                NotesDatabase newdb = null;
+                if (!fileExist)
+                {
+                    // Copies the template's design only, with no documents, into the unique path
+                    // and titles it after the file name.
+                    newdb = NSFdest.CreateCopy("", p_strDstPath, 13369344);
+                    newdb.Title = Path.GetFileNameWithoutExtension(p_strDstPath);
+                }
+                // Both COM objects are released here, so callers get back a path only, not a
+                // database handle.
+                if (NSFdest != null)
+                {
+                    Marshal.ReleaseComObject(NSFdest);
+                    NSFdest = null;
+                }
+
+                if (newdb != null)
+                {
+                    Marshal.ReleaseComObject(newdb);
+                    newdb = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error((DateTime.Now).ToString() + "SplitBySize    ->  createEmptyNSFfile   ->  " + ex.StackTrace + Environment.NewLine + ex.Message);
+
+            }
+            // Returned even if creation failed, so callers cannot tell from the path alone whether
+            // a file was made.
+            return p_strDstPath;
+
+        }
+        #endregion
+
+        //To Get Notes Version from Registry
+        /// <summary>
+        /// Reading the registery and returning the lotus Domino version
+        /// </summary>
+        /// <returns></returns>
+        public string ReadRegistry()
+        {
+            string sVersion = string.Empty;
+            // CurVer under the COM class root gives the versioned ProgID of the installed client
+            // session class.
+            string viewPath = "Lotus.NotesSession\\CurVer";
+            try
+            {
+                RegistryKey rkView = Registry.ClassesRoot.OpenSubKey(viewPath);
+                if (rkView == null)
+                    return sVersion;
+                string[] viewValues = rkView.GetValueNames();
+                // Only the first value is read; a key with no values gives an empty version.
+                foreach (string valuename in viewValues)
+                {
+                    sVersion = rkView.GetValue(valuename).ToString();
+                    break;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                sVersion = "";
+                Message.objLogFile.Error("ReadRegistry()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+            }
+            return sVersion;
+
+        }
+
+        /// <summary>
+        /// Load the respective dominoe dll
+        /// </summary>
+        /// <param name="p_strNotesVersion"></param>
+        /// <returns></returns>
+        public NotesSession LoadDominoAssembly(string p_strNotesVersion)
+        {
+            try
+            {
+
+                Assembly DominoAssembly = null;
+                // Each known ProgID gets its own interop folder, and any other version falls back
+                // to the Default folder.
+                switch (p_strNotesVersion)
+                {
+                    case "Lotus.NotesSession.6.5":
+                        DominoAssembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assembly\\6.5\\Interop.Domino.dll"));
+                        break;
+                    case "Lotus.NotesSession.6.53":
+                        DominoAssembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assembly\\6.53\\Interop.Domino.dll"));
+                        break;
+                    case "Lotus.NotesSession.7.0":
+                        DominoAssembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assembly\\7.0\\Interop.Domino.dll"));
+                        break;
+                    default:
+                        DominoAssembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assembly\\Default\\Interop.Domino.dll"));
+                        break;
+                }
+
+                Type[] types = DominoAssembly.GetTypes();
+                Type typeClass = null;
+                foreach (Type type in types)
+                {
+                    // Finds the session coclass by name, so the type comes from whichever interop
+                    // copy was loaded.
+                    if (type.Name == "NotesSessionClass")
+                    {
+                        typeClass = type;
+                        break;
+                    }
+                }
+                    // The session is static and created only once; later calls return the existing
+                    // session.
+                    if (m_objNotesSession == null)
+                    {
+                        m_objNotesSession = (NotesSession)Activator.CreateInstance(typeClass);
+                        // A null password initialises the session with the client's current ID.
+                        m_objNotesSession.Initialize(null);
+
+                    }
+
+
+
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error("RegisterDomino -> LoadDominoAssembly()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+            }
+            return m_objNotesSession;
+        }
+        public NotesDatabase initilizeDB(string p_File)
+        {
+            NotesDatabase m_ObjNotesDB = null;
+            try
+            {
+                if (m_objNotesSession != null)
+                {
+                    // Opens a local database (empty server name) and does not create it if
+                    // missing; this gives null without a session.
+                    m_ObjNotesDB = m_objNotesSession.GetDatabase("", p_File, false);
+                }
+                else
+                {
+                    m_ObjNotesDB = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                Message.objLogFile.Error("RegisterDomino -> initilizeDB()-> " + ex.Message);
+                Message.objLogFile.Error(ex.StackTrace);
+            }
+            return m_ObjNotesDB;
+        }
+
+        
+
+
+    }
+}
