@@ -28,7 +28,7 @@ namespace Split_NSF
                 // starts.
                 if (Util.checkPrevInstance())
                 {
-                    Util.ShowAlert("PrinoVex", "PrinoVex NSF Split", "Anather instance of PrinoVex NSF Split is already running. Please close the previous instance and try it again.", Choice.OK, IconType.info);
+                    Util.ShowAlert("PrinoVex", "PrinoVex NSF Split", "Anather instance of PrinoVex NSF Split is already running. Please close the previous instance and try it again.", Choice.OK, IconType.Information);
                     return;
 
                 }

@@ -313,9 +313,8 @@ namespace Split_NSF
                 {
                     foreach (Object folder in views)
                     {
-                        // Each pass frees the thread's COM cache and forces a collection, so
-                        // wrappers from earlier views do not build up over a long list.
-                        Marshal.ReleaseThreadCache();
+                        // Each pass forces a collection, so wrappers from earlier views do not
+                        // build up over a long list.
                         GC.Collect();
                         NotesView m_objView = null;
                         try

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Security.Permissions;
-using Notes;
 #endregion
 
 namespace Split_NSF

@@ -272,7 +272,6 @@ namespace Split_NSF
                                     while (!isdone)
                                     {
                                         System.Windows.Forms.Application.DoEvents();
-                                        Marshal.ReleaseThreadCache();
                                         if (isdone)
                                         {
                                             break;
@@ -592,13 +591,11 @@ namespace Split_NSF
         {
             try
             {
-                Marshal.ReleaseThreadCache();
                 GC.Collect();
                 System.Windows.Forms.Application.DoEvents();
 
                 m_objnoteViewsSrc = m_objNotesDBSrc.GetView(m_folderName);
 
-                Marshal.ReleaseThreadCache();
                 System.Windows.Forms.Application.DoEvents();
 
             }

@@ -799,10 +799,8 @@ namespace Split_NSF
             try
             {
                 System.Windows.Forms.Application.DoEvents();
-                System.Runtime.InteropServices.Marshal.ReleaseThreadCache();
                 System.GC.Collect();
                 m_objNotesVwSrc = objDB.GetView(m_folderName);
-                System.Runtime.InteropServices.Marshal.ReleaseThreadCache();
             }
             catch (Exception ex)
             {

@@ -572,11 +572,9 @@ namespace Split_NSF
         {
             try
             {
-                Marshal.ReleaseThreadCache();
                 GC.Collect();
                 Application.DoEvents();
                 m_objnoteViewsSrc = m_objNotesDBsrc.GetView(m_FolderName);
-                Marshal.ReleaseThreadCache();
                 Application.DoEvents();
             }
             catch (Exception ex)

@@ -1,6 +1,4 @@
-using CoreUtilities;
 using System.Windows.Forms;
-using UIFramework;
 using Domino;
 
 

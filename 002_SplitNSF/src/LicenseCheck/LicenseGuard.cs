@@ -1,4 +1,3 @@
-using NotesFactory.UIForm;
 namespace LicenseCheck
 {
     class LicenseGuard
