@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Domino;
 using log4net;
-using SysFrameWork;
 
 namespace Split_NSF
 {
@@ -301,7 +300,6 @@ namespace Split_NSF
                                             System.Windows.Forms.Application.DoEvents();
                                         }
                                         objNotesView = m_objNotesVwSrc;
-                                        Marshal.ReleaseThreadCache();
                                     }
                                 }
                                 catch (Exception f_e)
@@ -347,7 +345,7 @@ namespace Split_NSF
                                             {
                                                 dstNSFfileName = dstNSFfileName.Substring(2, k.Length - 3);
                                             }
-                                            dstNSFfileName = @"\\" + dstNSFfileName + ".nsf";
+                                            dstNSFfileName = dstNSFfileName + ".nsf";
 
                                         }
                                         else
@@ -363,7 +361,7 @@ namespace Split_NSF
                                             {
                                                 Directory.CreateDirectory(dstNSFPath);
                                             }
-                                            dstNSFfileName = @"\\" + dirs[dirs.Length - 1] + ".nsf";
+                                            dstNSFfileName = dirs[dirs.Length - 1] + ".nsf";
                                         }
                                         iAddedMails = 0;
                                         // A personal address book is created from the "Names"
@@ -604,33 +602,42 @@ namespace Split_NSF
                                                 {
                                                     m_resetEvent.WaitOne();
                                                 }
-                                                if (objThreadParam.t_CurrentDoc != null)
+                                                // A failed release is logged and the folder goes on, so its added
+                                                // count is still recorded below.
+                                                try
                                                 {
-                                                    Marshal.ReleaseComObject(objThreadParam.t_CurrentDoc);
-                                                    objThreadParam.t_CurrentDoc = null;
-                                                }
+                                                    if (objThreadParam.t_CurrentDoc != null)
+                                                    {
+                                                        Marshal.ReleaseComObject(objThreadParam.t_CurrentDoc);
+                                                        objThreadParam.t_CurrentDoc = null;
+                                                    }
 
-                                                if (docMailDoc != null)
-                                                {
-                                                    Marshal.ReleaseComObject(docMailDoc);
-                                                    docMailDoc = null;
-                                                }
-                                                if (objMailDoc != null)
-                                                {
-                                                    Marshal.ReleaseComObject(objMailDoc);
-                                                    objMailDoc = null;
-                                                }
+                                                    if (docMailDoc != null)
+                                                    {
+                                                        Marshal.ReleaseComObject(docMailDoc);
+                                                        docMailDoc = null;
+                                                    }
+                                                    if (objMailDoc != null)
+                                                    {
+                                                        Marshal.ReleaseComObject(objMailDoc);
+                                                        objMailDoc = null;
+                                                    }
 
-                                                if (objNotesView != null)
-                                                {
-                                                    Marshal.ReleaseComObject(objNotesView);
-                                                    objNotesView = null;
-                                                }
+                                                    if (objNotesView != null)
+                                                    {
+                                                        Marshal.ReleaseComObject(objNotesView);
+                                                        objNotesView = null;
+                                                    }
 
-                                                if (m_objNotesVwSrc != null)
+                                                    if (m_objNotesVwSrc != null)
+                                                    {
+                                                        Marshal.ReleaseComObject(m_objNotesVwSrc);
+                                                        m_objNotesVwSrc = null;
+                                                    }
+                                                }
+                                                catch (Exception ex)
                                                 {
-                                                    Marshal.ReleaseComObject(m_objNotesVwSrc);
-                                                    m_objNotesVwSrc = null;
+                                                    Message.objLogFile.Error("WriteMailToDest()-> Inside While " + ex.Message);
                                                 }
 
                                                 GC.Collect();
@@ -1102,7 +1109,7 @@ namespace Split_NSF
 
         private void SplitByFolder_eUpdateItemCount(Int64 p_itemCount, string p_folderName, string p_pstName)
         {
-            SplitStatusControl.UpdateItemCountEvent(p_itemCount, p_folderName, p_pstName);
+            SplitStatusControl.UpdateItemCntByDate(p_itemCount, p_folderName, p_pstName);
         }
 
         public void incrementItemCountByDate(Int64 itemCnt, string folderName, string pstName)
@@ -1171,14 +1178,12 @@ namespace Split_NSF
             try
             {
                 NotesDatabase NotesDB = (NotesDatabase)e.Argument;
-                Marshal.ReleaseThreadCache();
                 GC.Collect();
 
                 Application.DoEvents();
                 m_objNotesVwSrc = NotesDB.GetView(m_folderName);
                 Application.DoEvents();
                 Application.DoEvents();
-                Marshal.ReleaseThreadCache();
                 
             }
 
