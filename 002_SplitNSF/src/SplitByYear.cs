@@ -1328,7 +1328,7 @@ namespace Split_NSF
         {
             try
             {
-                SplitStatusControl.UpdateLabelText(m_NSFName, m_FolderCounter, retFolName(m_FolderName));
+                SplitStatusControl.UpdateLabelText(m_NSfPath, m_FolderCounter, retFolName(m_FolderName));
             }
             catch (Exception excError)
             {

@@ -33,8 +33,7 @@ namespace PrinoVex.Gadgets
             {
                 try
                 {
-                    Process previous = Process.GetProcessById(pid);
-                    if (!previous.HasExited && previous.ProcessName == current.ProcessName)
+                    if (!Process.GetProcessById(pid).HasExited)
                         return true;
                 }
                 catch (ArgumentException)
