@@ -150,5 +150,34 @@ namespace Split_NSF.Tests
             Assert.Equal("Large\\Inbox,15,Inbox(1)\\Inbox," + second, report[2]);
             Assert.Equal("Source Total,15,Destination Total,15", report.Last());
         }
+
+        [Fact]
+        public void AMeetingKeepsItsUniversalIDAndAttachmentInTheSplitFile()
+        {
+            string folder = TestNotes.NewFolder();
+            string source = Path.Combine(folder, "Mail.nsf");
+            string agenda = Path.Combine(folder, "agenda.txt");
+            File.WriteAllText(agenda, "1. Budget");
+            NotesDatabase db = TestNotes.CreateDatabase(source);
+            NotesDocument meeting = db.CreateDocument();
+            meeting.ReplaceItemValue("Subject", "Planning");
+            meeting.ReplaceItemValue("StartDate", new DateTime(2024, 3, 1));
+            meeting.CreateRichTextItem("Body").EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", agenda, "agenda.txt");
+            meeting.Save(true, false, true);
+            meeting.PutInFolder("($Meetings)", true);
+            RegisterDomino regDom = new RegisterDomino();
+            Assert.True(regDom.LoadDLLOnce());
+            NotesDatabase srcDB = regDom.initilizeDB(source);
+            string dest = TestNotes.NewFolder();
+
+            new SplitByFolder(new SplitStatus()).splitByFolder(srcDB, dest, source, 30, regDom.GetALLFolders(srcDB), regDom);
+
+            NotesView copied = TestNotes.Session.GetDatabase("", Path.Combine(dest, "Meetings.nsf"), false).GetView("($Meetings)");
+            NotesDocument copy = copied.GetFirstDocument();
+            Assert.Equal(meeting.UniversalID, copy.UniversalID);
+            string extracted = Path.Combine(folder, "extracted.txt");
+            copy.GetAttachment("agenda.txt").ExtractFile(extracted);
+            Assert.Equal("1. Budget", File.ReadAllText(extracted));
+        }
     }
 }
