@@ -19,7 +19,7 @@ namespace Split_NSF
     {
         private string m_destPath;
         private string m_srcPath;
-        internal SplitOption m_SplitOption;
+        private SplitOption m_SplitOption;
 
         #region Designer fields
         private IContainer components = null;
