@@ -127,6 +127,11 @@ namespace Split_NSF
                             Value = "0";
                         }
 
+                        // Added mails are counted on every row, unlike total mails, which are
+                        // counted once per folder. They are counted first, so a total that is
+                        // not a number does not drop them.
+                        intMailAdded = intMailAdded + Convert.ToInt32(dtable.Rows[intSourceFolder][3]);
+
                         //start:Added to mail Accumulate only one time.
                         strFolder = dtable.Rows[intSourceFolder][0].ToString();
                         if (strFolder != previousFolderName)
@@ -134,10 +139,6 @@ namespace Split_NSF
                             intSourceTotalMail = intSourceTotalMail + Convert.ToInt32(dtable.Rows[intSourceFolder][1]);
                             previousFolderName = strFolder;
                         }  //end:
-
-                        // Added mails are counted on every row, unlike total mails, which are
-                        // counted once per folder.
-                        intMailAdded = intMailAdded + Convert.ToInt32(dtable.Rows[intSourceFolder][3]);
                     }
                     catch (Exception excep)
                     {
@@ -231,13 +232,14 @@ namespace Split_NSF
                     if (!Convert.IsDBNull(dr[i]))
                     {
                         Str = dr[i].ToString();
-                        // Cell text is written with no quoting, so a comma inside a value splits
-                        // it into another field.
                         Str = Str.Replace("%2F", "/");
-                        // "%25" is replaced after "%2F", so text that reads "%252F" comes out as
-                        // "%2F" and not "/".
-                        Str = Str.Replace("%25", "%");
                         Str = Str.Replace("%5C", "\\");
+                        // "%25" is replaced last, so text that reads "%252F" or "%255C" comes out
+                        // as "%2F" or "%5C" and not "/" or a backslash.
+                        Str = Str.Replace("%25", "%");
+                        // A value with a comma or a quote is quoted, so it stays one field.
+                        if (Str.Contains(",") || Str.Contains("\""))
+                            Str = "\"" + Str.Replace("\"", "\"\"") + "\"";
                         mywriter.Write(Str);
                     }
                     if (i < iColCount - 1)

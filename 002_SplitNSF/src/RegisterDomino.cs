@@ -407,16 +407,8 @@ namespace Split_NSF
                         catch (Exception ex)
                         {
                             Message.objLogFile.Debug("Inside catch block 1");
-                            if (p_ObjDB != null)
-                            {
-                                // Releases the caller's database object, and the list is cleared,
-                                // so one bad view empties the whole result.
-                                Marshal.ReleaseComObject(p_ObjDB);
-                                p_ObjDB = null;
-                            }
-                            // Taking extreme case if first view is not a correct view then list will return with no views.
-                            // If view wiil correct then getfolder error will skip or ignore that view.
-                            m_Attlist.Clear();
+                            // A view that cannot be read is skipped; the caller's database stays
+                            // open and the other views are still listed.
                             Message.objLogFile.Error("getFolders-> [For Loop] :", ex);
                         }
                         finally
@@ -613,7 +605,9 @@ namespace Split_NSF
                     }
                 }
 
-                // 255 - 5(For ".nsf" extension) = 250 character is the limit for the path dir.
+                p_strDstPath = Path.Combine(p_strDstPath, p_fileName);
+
+                // 255 - 5(For ".nsf" extension) = 250 character is the limit for the file path.
                 if (p_strDstPath.Length > 252)
                 {
                     p_strDstPath = p_strDstPath.Substring(0, 248);
@@ -621,8 +615,6 @@ namespace Split_NSF
                     p_strDstPath += ".nsf";
 
                 }
-
-                p_strDstPath = Path.Combine(p_strDstPath, p_fileName);
 
                 bool fileExist = File.Exists(p_strDstPath);
                 // Tries name(1), name(2) and so on until a file does not exist. From the second
@@ -671,10 +663,10 @@ namespace Split_NSF
             catch (Exception ex)
             {
                 Message.objLogFile.Error((DateTime.Now).ToString() + "SplitBySize    ->  createEmptyNSFfile   ->  " + ex.StackTrace + Environment.NewLine + ex.Message);
-
+                if (!File.Exists(p_strDstPath))
+                    p_strDstPath = null;
             }
-            // Returned even if creation failed, so callers cannot tell from the path alone whether
-            // a file was made.
+            // Null when no file could be made, so callers do not take a missing file for a new one.
             return p_strDstPath;
 
         }
@@ -703,6 +695,7 @@ namespace Split_NSF
                     sVersion = rkView.GetValue(valuename).ToString();
                     break;
                 }
+                rkView.Close();
 
             }
             catch (Exception ex)

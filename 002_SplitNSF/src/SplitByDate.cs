@@ -209,10 +209,9 @@ namespace Split_NSF
                        objdtRow["Folder Name"] = strFolder.Split(new char[] {'\\'})[strFolder.Split(new char[] {'\\'}).Length - 1];
                        objdtRow["Folder Path"] = "\\" + strFolder;
 
-                       // Progress step per folder is |100 / folderCount - 1|. With 4 folders each
-                       // step is 24, so the bar reaches 96 after the last folder. With 200 folders
-                       // each step is |0.5 - 1| = 0.5.
-                       double dSrcDesFoldCounter = (((100d / FolderList.Count)) - 1);
+                       // Progress step per folder is 99 / folderCount, so the bar reaches 99 after
+                       // the last folder.
+                       double dSrcDesFoldCounter = (99d / FolderList.Count);
                        if (dSrcDesFoldCounter < 0)
                        {
                            dSrcDesFoldCounter = dSrcDesFoldCounter * -1;
@@ -246,10 +245,7 @@ namespace Split_NSF
                                 try
                                 {
                                     // Trash has no ordinary folder view here. Deleted items are
-                                    // read from the "$SoftDeletions" view. For Trash isdone keeps
-                                    // its last value (true after any earlier folder), so the
-                                    // background lookup may still be running while the loop
-                                    // continues.
+                                    // read from the "$SoftDeletions" view.
                                     if (strFolder == "($Trash)")
                                     {
                                         m_objnoteViewsSrc = m_objNotesDBSrc.GetView("$SoftDeletions");
@@ -257,29 +253,29 @@ namespace Split_NSF
                                     else
                                     {
                                         isdone = false;
-                                    }
 
-                                    // The view lookup runs on a BackgroundWorker while this thread
-                                    // pumps Windows messages, which keeps the form responsive
-                                    // during a slow GetView. bgview_DoWork reads m_folderName, so
-                                    // that field must be set before this point.
-                                    BackgroundWorker bgview = new BackgroundWorker();
-                                    bgview.DoWork += new DoWorkEventHandler(bgview_DoWork);
-                                    bgview.RunWorkerAsync();
-                                    // Busy-waits until bgview_DoWork sets isdone in its finally
-                                    // block. An exception in the lookup therefore still ends the
-                                    // wait, leaving the view null.
-                                    while (!isdone)
-                                    {
-                                        System.Windows.Forms.Application.DoEvents();
-                                        if (isdone)
-                                        {
-                                            break;
-                                        }
-                                        else
+                                        // The view lookup runs on a BackgroundWorker while this thread
+                                        // pumps Windows messages, which keeps the form responsive
+                                        // during a slow GetView. bgview_DoWork reads m_folderName, so
+                                        // that field must be set before this point.
+                                        BackgroundWorker bgview = new BackgroundWorker();
+                                        bgview.DoWork += new DoWorkEventHandler(bgview_DoWork);
+                                        bgview.RunWorkerAsync();
+                                        // Busy-waits until bgview_DoWork sets isdone in its finally
+                                        // block. An exception in the lookup therefore still ends the
+                                        // wait, leaving the view null.
+                                        while (!isdone)
                                         {
                                             System.Windows.Forms.Application.DoEvents();
-                                            continue;
+                                            if (isdone)
+                                            {
+                                                break;
+                                            }
+                                            else
+                                            {
+                                                System.Windows.Forms.Application.DoEvents();
+                                                continue;
+                                            }
                                         }
                                     }
                                 }
@@ -310,7 +306,7 @@ namespace Split_NSF
                                         // Each later one is fetched from the document just queued.
                                         m_objNotesDoc = m_objnoteViewsSrc.GetFirstDocument();
                                     }
-                                    while (iCntr < iCount)
+                                    while (iCntr < iCount && m_objNotesDoc != null)
                                     {
                                         try
                                         {
@@ -495,6 +491,9 @@ namespace Split_NSF
                                         catch (Exception ex)
                                         {
                                             Message.objLogFile.Error("WriteMailToDest()-> Inside While " + ex.Message);
+                                            // The next document cannot be reached from here, so the
+                                            // folder ends instead of queuing the same one again.
+                                            break;
                                         }
                                     }
                                     // Second drain, reached also when the loop exits early on the
@@ -601,6 +600,7 @@ namespace Split_NSF
             }
             catch (Exception exc)
             {
+                m_objnoteViewsSrc = null;
                 Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByDate    ->  WriteMailInFile    ->  " + exc.Message);
                 Message.objLogFile.Error(exc.StackTrace);
             }
@@ -802,7 +802,7 @@ namespace Split_NSF
                 catch (Exception)
                 {}
             
-                CalDoc.AppendItemValue(CommonItemLiterals.From, p_srcobjnotesdoc.GetItemValue(CommonItemLiterals.Form));
+                CalDoc.AppendItemValue(CommonItemLiterals.From, p_srcobjnotesdoc.GetItemValue(CommonItemLiterals.From));
 
                 #region Email Appointment
 
@@ -855,11 +855,6 @@ namespace Split_NSF
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
 
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatStartDate, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatStartDate));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatAdjust, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatAdjust));
-
                 #endregion "Email Appointment"
 
                 #region Email Attachment
@@ -871,10 +866,9 @@ namespace Split_NSF
                 string filepath = "";
 
                 rt = CalDoc.CreateRichTextItem("Attachment");
-                // Each $FILE item lists attachment names. Each one is extracted to the Attachments
-                // folder beside the executable, embedded in the "Attachment" rich-text item and
-                // then deleted. Workers run this at the same time, so two attachments with the
-                // same cleaned name can collide in that folder.
+                // Each $FILE item lists attachment names. Each one is extracted to a folder of this
+                // document's own under the Attachments folder beside the executable, embedded in
+                // the "Attachment" rich-text item and then deleted.
                 foreach (NotesItem item in objitem)
                 {
                     try
@@ -891,7 +885,7 @@ namespace Split_NSF
                                 NotesEmbeddedObject patt = p_srcobjnotesdoc.GetAttachment(_tmpitem[i].ToString());
 
                                 string strattchmentpath = _tmpitem[i].ToString();
-                                string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Attachments";
+                                string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Attachments\\" + p_srcobjnotesdoc.NoteID;
 
                                 if (strattchmentpath != null && strattchmentpath != "")
                                 {
@@ -1036,14 +1030,14 @@ namespace Split_NSF
                 ThreadParam objprop = (ThreadParam)objThread;
                 if (ReturnDatabase(objprop))
                 {
-                    // FileInfo caches the length on first read, and the lock is taken on a fresh
-                    // object each call, so it does not make concurrent workers wait for one
-                    // another.
-                    FileInfo objFileInfo = new FileInfo(m_strDstNSFAfterPath);
+                    // One worker at a time checks and rolls over the file, reading the path only
+                    // once it holds the lock, so a file is started once.
+                    FileInfo objFileInfo = null;
                     try
                     {
-                        lock (objFileInfo)
+                        lock (m_LockObject)
                         {
+                            objFileInfo = new FileInfo(m_strDstNSFAfterPath);
                             try
                             {
                                 // Rollover check. Above 52613349376 bytes (49 × 1024³ = 49 GiB),
@@ -1086,8 +1080,10 @@ namespace Split_NSF
                                 }
                                     
                             }
-                            catch (Exception)
-                            { }
+                            catch (Exception exc)
+                            {
+                                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByDate    ->  AddMailToDest    ->  " + exc.Message);
+                            }
                         }
 
                     }
@@ -1104,11 +1100,12 @@ namespace Split_NSF
                 else
                 {
                     // Same rollover rule for the before database, with a "Before_" file name.
-                    FileInfo objFileInfo = new FileInfo(m_strDstNSFBeforPath);
+                    FileInfo objFileInfo = null;
                     try
                     {
-                        lock (objFileInfo)
+                        lock (m_LockObject)
                         {
+                            objFileInfo = new FileInfo(m_strDstNSFBeforPath);
                             try
                             {
                                 if (objFileInfo.Length > 52613349376 )
@@ -1142,8 +1139,10 @@ namespace Split_NSF
                                 }
 
                             }
-                            catch (Exception)
-                            { }
+                            catch (Exception exc)
+                            {
+                                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByDate    ->  AddMailToDest    ->  " + exc.Message);
+                            }
                         }
                     }
                     catch (Exception)
@@ -1172,9 +1171,10 @@ namespace Split_NSF
                                 // keeps its identity in the destination database.
                                 objTempPickcopyadd = (NotesDocument)objnotesdbdst.CreateDocument();
                                 ((NotesDocument)objTempPickcopyadd).UniversalID = objprop.t_CurrentDoc.UniversalID;
-                                objprop.t_CurrentDoc.CopyAllItems(objTempPickcopyadd, true);                                    
-
                                 assignallproperties(ref objTempPickcopyadd, objprop.t_CurrentDoc);
+                                // Copied last, so the source's items replace the ones just
+                                // appended instead of standing beside them.
+                                objprop.t_CurrentDoc.CopyAllItems(objTempPickcopyadd, true);
                             }
                             else
                             {
@@ -1235,8 +1235,9 @@ namespace Split_NSF
                                 objTempPickcopyadd.PutInFolder(objprop.t_PutInFolder, true);
                                 Interlocked.Increment(ref m_addedmail);
                             }
-                            catch (Exception) 
+                            catch (Exception exc)
                             {
+                                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByDate    ->  AddMailToDest    ->  " + exc.Message);
                                 Interlocked.Increment(ref m_addedmail);
                             }
 
@@ -1335,11 +1336,10 @@ namespace Split_NSF
             }
             finally
             {
-                // Removes the temporary attachment folder. Directory.Delete without recursion
-                // throws if any extracted file is still there, and nothing here catches that.
+                // Removes the temporary attachment folder with anything still in it.
                 string attachmentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Attachments";
                 if (Directory.Exists(attachmentPath))
-                    Directory.Delete(attachmentPath);
+                    Directory.Delete(attachmentPath, true);
             }
         }
 

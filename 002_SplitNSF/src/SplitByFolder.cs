@@ -131,13 +131,13 @@ namespace Split_NSF
             }
             finally
             {
-                // Removes the Attachments folder next to the executable. assignallproperties uses
-                // that folder to stage attachments, and it runs after the split whether or not the
-                // split succeeded.
+                // Removes the Attachments folder next to the executable, with anything left in it.
+                // assignallproperties uses that folder to stage attachments, and it runs after the
+                // split whether or not the split succeeded.
                 String att_Path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\" + "Attachments";
                 if (Directory.Exists(att_Path))
                 {
-                    Directory.Delete(att_Path);
+                    Directory.Delete(att_Path, true);
                 }
             }
         }
@@ -251,11 +251,9 @@ namespace Split_NSF
                             m_folderName = k;
                             iAddedMails = 0;
                             AddedMail = 0;
-                            // Each folder adds 100/count - 1 percent to the running total, or the
-                            // absolute value of that when the result is negative. With 4 folders
-                            // each step is 24, so the bar reads 24, 48, 72, 96. With 200 folders
-                            // each step is |0.5 - 1| = 0.5.
-                            double percent = (100.0 / p_ArrFolList.Count) - 1;
+                            // Each folder adds 99/count percent to the running total, so the last
+                            // folder brings the bar to 99.
+                            double percent = (99.0 / p_ArrFolList.Count);
 
                             if (percent < 0)
                                 percent = percent * -1;
@@ -284,8 +282,7 @@ namespace Split_NSF
                                         // thread keeps pumping messages with DoEvents, so the form
                                         // stays responsive. bgview_DoWork sets isdone in its
                                         // finally block, which means the loop ends even when
-                                        // GetView throws. In that case m_objNotesVwSrc keeps
-                                        // whatever it held before.
+                                        // GetView throws. In that case m_objNotesVwSrc is null.
                                         isdone = false;
                                         BackgroundWorker setview = new BackgroundWorker();
                                         setview.DoWork += new DoWorkEventHandler(bgview_DoWork);
@@ -332,18 +329,16 @@ namespace Split_NSF
                                         string dstNSFfileName = "";
 
                                         // System views go to a file directly under the
-                                        // destination, named after the view without its "($" and
-                                        // ")". For example, "($Sent)" has length 7, and
-                                        // Substring(2, 4) gives "Sent", so the file is Sent.nsf.
-                                        // "My Contacts" keeps its full name. Any other system view
-                                        // in IsSysFolder's list is trimmed the same way as
-                                        // "($Sent)".
+                                        // destination, named after the view without its "(", "$"
+                                        // and ")". For example, "($Sent)" gives Sent.nsf and
+                                        // "(Rules)" gives Rules.nsf. "My Contacts" keeps its full
+                                        // name.
                                         if (IsSysFolder(k))
                                         {
                                             dstNSFfileName = k;
                                             if (dstNSFfileName != "My Contacts")
                                             {
-                                                dstNSFfileName = dstNSFfileName.Substring(2, k.Length - 3);
+                                                dstNSFfileName = dstNSFfileName.Trim('(', '$', ')');
                                             }
                                             dstNSFfileName = dstNSFfileName + ".nsf";
 
@@ -765,8 +760,7 @@ namespace Split_NSF
 
                 catch (Exception exc ) { }
 
-                // The From item is filled from the source's Form value.
-                CalDoc.AppendItemValue(CommonItemLiterals.From, p_srcobjnotesdoc.GetItemValue(CommonItemLiterals.Form));
+                CalDoc.AppendItemValue(CommonItemLiterals.From, p_srcobjnotesdoc.GetItemValue(CommonItemLiterals.From));
                 CalDoc.AppendItemValue(CommonCalLiterals.AltChair, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.AltChair));
                 CalDoc.AppendItemValue(CommonCalLiterals.Chair, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.Chair));
                 CalDoc.AppendItemValue(CommonCalLiterals.CopyTo, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.CopyTo));
@@ -816,12 +810,6 @@ namespace Split_NSF
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
 
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatStartDate, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatStartDate));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
-
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatAdjust, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatAdjust));
-
                 Object[] srcItems = p_srcobjnotesdoc.Items as Object[];
                 Domino.NotesRichTextItem objRtItem = null;
                 Domino.NotesEmbeddedObject objNS = null;
@@ -847,7 +835,7 @@ namespace Split_NSF
                                 if (objItemValue == null) { break; }
                                 Domino.NotesEmbeddedObject objNotesEmbAttachfile = p_srcobjnotesdoc.GetAttachment(objItemValue.ToString());
                                 string filename = objItemValue.ToString();
-                                String attahsPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\" + "Attachments";
+                                String attahsPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\" + "Attachments" + "\\" + p_srcobjnotesdoc.NoteID;
 
 
                                 if (filename != null && filename != "")
@@ -861,9 +849,8 @@ namespace Split_NSF
                                     }
 
                                     // Characters that are not allowed in file names become '_' so
-                                    // that ExtractFile can write the staged copy. Two attachments
-                                    // whose names clean up to the same result share one staging
-                                    // path.
+                                    // that ExtractFile can write the staged copy, in a folder of
+                                    // this document's own.
                                     char[] invaidChars = Path.GetInvalidFileNameChars();
                                     foreach (char ic in invaidChars)
                                     {
@@ -1002,8 +989,10 @@ namespace Split_NSF
                             // The meeting keeps the source UniversalID, so the copy has the same
                             // identity as the original.
                             newObjMailDoc.UniversalID = obj.t_CurrentDoc.UniversalID;
-                            obj.t_CurrentDoc.CopyAllItems(newObjMailDoc, true);
                             assignallproperties(ref newObjMailDoc, obj.t_CurrentDoc);
+                            // Copied last, so the source's items replace the ones just appended
+                            // instead of standing beside them.
+                            obj.t_CurrentDoc.CopyAllItems(newObjMailDoc, true);
                         }
                         else
                         {
@@ -1189,6 +1178,7 @@ namespace Split_NSF
 
             catch (Exception f_e)
             {
+                m_objNotesVwSrc = null;
                 Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder--> bgview_DoWork() -> " + f_e.Message);
                 Message.objLogFile.Debug(f_e.StackTrace);
             }

@@ -102,12 +102,10 @@ namespace Split_NSF
             {
                 // Delete attachment folder after split /migration
                 String filepath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + "Attachments";
-                // Directory.Delete without the recursive flag only removes an empty directory.
-                // Otherwise it throws an IOException, and because this is a finally block, that
-                // exception leaves this method.
+                // Deleted with anything left in it, so a leftover file cannot throw from here.
                 if (Directory.Exists(filepath))
                 {
-                    Directory.Delete(filepath);
+                    Directory.Delete(filepath, true);
                 }
             }
         }
@@ -256,12 +254,9 @@ namespace Split_NSF
                         SplitBySize_itemCntByDateEvent(f_ifolcnt, this.retFolName(objFolder), Path.GetFileNameWithoutExtension(p_strDstNSFPath));
                         double dDifference = 0;
 
-                        // Each folder moves the progress bar by 100 / folder count - 1, taken as a
-                        // positive number. With 4 folders the steps are 24, giving 24, 48, 72 and
-                        // 96. With 100 folders the step is 0. With 200 folders it is 0.5, which
-                        // the truncation below only shows after every second folder. The final
-                        // jump to 100 is made elsewhere.
-                        dDifference = ((100d / p_ArrFolList.Count) - 1);
+                        // Each folder moves the progress bar by 99 / folder count, so the last
+                        // folder brings it to 99. The final jump to 100 is made elsewhere.
+                        dDifference = (99d / p_ArrFolList.Count);
 
                         if (dDifference < 0)
                             dDifference = dDifference * (-1);
@@ -322,8 +317,7 @@ namespace Split_NSF
                                         }
                                         System.Windows.Forms.Application.DoEvents();
                                     }
-                                    // This is whatever the worker stored. If GetView threw,
-                                    // m_objNotesVwSrc is not reassigned by it.
+                                    // This is what the worker stored; null if GetView threw.
                                     NotesView = m_objNotesVwSrc;
                                 }
                             }
@@ -667,18 +661,22 @@ namespace Split_NSF
                                     {
                                         Message.objLogFile.Error("WriteMailToDest()-> Inside While " + ex.Message);
                                         Message.objLogFile.Debug("WriteMailToDest()-> Inside While " + ex.StackTrace);
+                                        // The next document cannot be reached from here, so the
+                                        // folder ends instead of retrying the same step forever.
+                                        break;
                                     }
                                 }
                                 //obligating the condition that every thread completed its task first. If not, then wait for some time.
                                 while (m_Counter > 0)
                                 {
                                     m_resetEvent.Reset();
-                                    m_resetEvent.WaitOne();
+                                    if (m_Counter > 0)
+                                        m_resetEvent.WaitOne();
                                 }
                                 // An empty folder is still created in the destination under an
                                 // unused name, so the folder list of the split file matches the
-                                // source. If the name is taken and contains "(", the loop tries
-                                // "(1)", "(2)" and so on.
+                                // source. If the name is taken, the loop tries "(1)", "(2)" and so
+                                // on, after the last "(" when the name has one.
                                 if (iCount == 0)
                                 {
                                     int j = 1;
@@ -689,6 +687,7 @@ namespace Split_NSF
                                         {
                                             break;
                                         }
+                                        sortedFol = objFolder;
                                         if (objFolder.Contains("("))
                                         {
                                             try
@@ -699,9 +698,9 @@ namespace Split_NSF
                                             {
 
                                             }
-                                            sortedFol = sortedFol + "(" + j + ")";
-                                            j++;
                                         }
+                                        sortedFol = sortedFol + "(" + j + ")";
+                                        j++;
                                     }
                                     arrMailExist.Add(sortedFol);
                                     AddDataRow(ref objRow, "Folder Path", "\\\\" + retFolName(sortedFol));
@@ -804,6 +803,7 @@ namespace Split_NSF
             }
             catch (Exception ex)
             {
+                m_objNotesVwSrc = null;
                 Message.objLogFile.Error((System.DateTime.Now.ToString() + "SplitBySize    ->  bgview_DoWork()    ->  " + ex.StackTrace + System.Environment.NewLine + ex.Message));
             }
             finally
@@ -883,11 +883,6 @@ namespace Split_NSF
 
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
-
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatStartDate, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatStartDate));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatAdjust, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatAdjust));
 
 
                 // Compute The Notes Document To Include These Item Values
@@ -986,8 +981,10 @@ namespace Split_NSF
                                         // instead.
                                         m_objMigDoc = m_objNotesDBDst.CreateDocument();
                                         m_objMigDoc.UniversalID = o1.t_CurrentDoc.UniversalID;
-                                        o1.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
                                         this.assignallproperties(ref m_objMigDoc, o1.t_CurrentDoc);
+                                        // Copied last, so the source's items replace the ones just
+                                        // appended instead of standing beside them.
+                                        o1.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
                                     }
                                     catch (Exception ex)
                                     {
@@ -1070,6 +1067,8 @@ namespace Split_NSF
                         }
                         catch (Exception ex)
                         {
+                            // An unsaved copy is neither filed nor counted.
+                            throw;
                         }
 
                         try
@@ -1111,6 +1110,7 @@ namespace Split_NSF
                             }
 
                         }
+                        System.Threading.Interlocked.Increment(ref f_ifileCnt);
                     }
                 }
                 else
@@ -1128,10 +1128,8 @@ namespace Split_NSF
                 flg--;
 
                 // This runs whether or not the copy succeeded. It releases the waits in
-                // WriteMailInDstFile and counts the document toward the current file, so
-                // f_ifileCnt counts attempts, not confirmed copies.
+                // WriteMailInDstFile; f_ifileCnt was raised above only for a saved copy.
                 System.Threading.Interlocked.Decrement(ref m_Counter);
-                System.Threading.Interlocked.Increment(ref f_ifileCnt);
                 m_resetEvent.Set();
             }
         }
@@ -1188,9 +1186,8 @@ namespace Split_NSF
             try
             {
 
-                // The CSV name is appended directly to the destination path, with no separator
-                // added.
-                this.SplitStatusControl.HideProgressBar(m_objCompareTable, (m_destNsfPath + "CompareNSF.csv"));
+                // The report is written beside the first destination file.
+                this.SplitStatusControl.HideProgressBar(m_objCompareTable, Path.Combine(Path.GetDirectoryName(m_destNsfPath), "CompareNSF.csv"));
             }
             catch (Exception ex)
             {

@@ -119,12 +119,11 @@ namespace Split_NSF
             }
             finally
             {
-                // The temporary attachment folder is removed at the end. Directory.Delete without
-                // recursion throws if files are still in it.
+                // The temporary attachment folder is removed at the end, with anything left in it.
                 string strAttachment = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Attachments";
                 if (Directory.Exists(strAttachment))
                 {
-                    Directory.Delete(strAttachment);
+                    Directory.Delete(strAttachment, true);
                 }
 
             }
@@ -217,10 +216,9 @@ namespace Split_NSF
                         string[] folpath = FolderName.Split('\\');
                         objDataRow["Folder Name"] = retFolName(folpath[folpath.Length - 1]);
                         objDataRow["Folder Path"] = "\\\\" + retFolName(FolderName);
-                        // Progress step per folder. Example: with 4 folders the step is 100/4 - 1
-                        // = 24, and it is made positive if it ever goes below zero. totalprog is
-                        // truncated before it is shown.
-                        double val = 100.0 / FolderList.Count - 1;
+                        // Progress step per folder is 99 / folder count, so the last folder brings
+                        // the bar to 99. totalprog is truncated before it is shown.
+                        double val = 99.0 / FolderList.Count;
                         if (val < 0)
                         {
                             val = val * -1;
@@ -298,7 +296,7 @@ namespace Split_NSF
                                 {
                                     objNotesDoc = m_objnoteViewsSrc.GetFirstDocument();
                                 }
-                                while (i < iMaildCount)
+                                while (i < iMaildCount && objNotesDoc != null)
                                 {
                                     try
                                     {
@@ -474,6 +472,9 @@ namespace Split_NSF
                                     catch (Exception ex)
                                     {
                                         Message.objLogFile.Error("WriteMailToDest()-> Inside While " + ex.Message);
+                                        // The next document cannot be reached from here, so the
+                                        // folder ends instead of queuing the same one again.
+                                        break;
                                     }
                                 }
                                 // Final drain: the report row for this folder must not be filled
@@ -579,6 +580,7 @@ namespace Split_NSF
             }
             catch (Exception ex)
             {
+                m_objnoteViewsSrc = null;
                 Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByrear--> WriteMailInDstFile() " + ex.Message);
                 Message.objLogFile.Debug(ex.StackTrace);
             }
@@ -651,7 +653,7 @@ namespace Split_NSF
                 catch (Exception)
                 {
                 }
-                CalDoc.AppendItemValue(CommonItemLiterals.From, p_srcobjnotesdoc.GetItemValue(CommonItemLiterals.Form));
+                CalDoc.AppendItemValue(CommonItemLiterals.From, p_srcobjnotesdoc.GetItemValue(CommonItemLiterals.From));
                 CalDoc.AppendItemValue(CommonCalLiterals.AltChair, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.AltChair));
                 CalDoc.AppendItemValue(CommonCalLiterals.Chair, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.Chair));
                 CalDoc.AppendItemValue(CommonCalLiterals.CopyTo, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.CopyTo));
@@ -694,10 +696,6 @@ namespace Split_NSF
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatStartDate, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatStartDate));
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
                 CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatStartDate, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatStartDate));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatEndDates, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatEndDates));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatUntil, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatUntil));
-                CalDoc.AppendItemValue(CommonCalLiterals.RepeatAdjust, p_srcobjnotesdoc.GetItemValue(CommonCalLiterals.RepeatAdjust));
                 object[] objItems = p_srcobjnotesdoc.Items as object[];
                 NotesRichTextItem objRichItem = null;
                 NotesEmbeddedObject notesEmbattachFile = null;
@@ -720,7 +718,7 @@ namespace Split_NSF
 
                                 string strfilename = obj.ToString();
 
-                                string dirPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Attachments";
+                                string dirPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Attachments\\" + p_srcobjnotesdoc.NoteID;
 
                                 if (strfilename != null && strfilename != "")
                                 {
@@ -754,10 +752,10 @@ namespace Split_NSF
                                         if (File.Exists(pathDir))
                                         {
                                             // The temp copy is deleted straight after embedding,
-                                            // so the shared attachment folder stays empty between
-                                            // documents.
+                                            // so the document's attachment folder stays empty.
                                             File.Delete(pathDir);
                                         }
+                                        Marshal.ReleaseComObject(objNotesEmbAttachfile);
 
                                     }
                                     catch (Exception excError)
@@ -847,7 +845,7 @@ namespace Split_NSF
                                                         // Records how many documents went into the file
                                                         // being closed, under that file's column, before the
                                                         // counter is reset for the new file.
-                                                        objDataRow[Path.GetFileNameWithoutExtension(m_destNsfPath)] = m_ifileMailCnt;
+                                                        objDataRow[Path.GetFileNameWithoutExtension(m_yearandFileName[f_dt])] = m_yearandCountDict[f_dt];
                                                         m_ifileMailCnt = 0;
                                                         bool isPrivateAddressBook = m_objNotesDBsrc.IsPrivateAddressBook;
                                                         string strTemplateType = "";
@@ -900,8 +898,10 @@ namespace Split_NSF
                                             {
                                                 m_objDstDoc = objNotesDBdst.CreateDocument();
                                                 m_objDstDoc.UniversalID = ((NotesDocument)iThread.t_CurrentDoc).UniversalID;
-                                                iThread.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
                                                 assignallproperties(ref m_objDstDoc, ((NotesDocument)iThread.t_CurrentDoc));
+                                                // Copied last, so the source's items replace the ones
+                                                // just appended instead of standing beside them.
+                                                iThread.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
                                             }
                                             else
                                             {
@@ -1314,9 +1314,7 @@ namespace Split_NSF
             try
             {
 
-                // The path here is built by concatenation with no separator, unlike the report
-                // path used in WriteMailInDstFile.
-                SplitStatusControl.HideProgressBar(m_objCompareTable,m_destNsfPath+"CompareNSF.csv");
+                SplitStatusControl.HideProgressBar(m_objCompareTable, m_DestinationPath + "\\CompareNSF.csv");
             }
             catch (Exception excError)
             {

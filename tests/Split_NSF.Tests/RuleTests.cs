@@ -69,6 +69,7 @@ namespace Split_NSF.Tests
             string names = regDom.createEmptyNSFfile("Contacts\\Work", dest, "Names");
 
             Assert.Equal(new[] { "Mail.nsf", "Mail(1).nsf", "Mail(2).nsf", "Contacts_Work.nsf" }, new[] { first, second, third, names }.Select(Path.GetFileName));
+            Assert.Null(regDom.createEmptyNSFfile("Mail.nsf", first, "DefaultMailTemplate"));
             Assert.False(regDom.initilizeDB(third).IsPrivateAddressBook);
             Assert.True(regDom.initilizeDB(names).IsPrivateAddressBook);
             Assert.Equal("Mail(1)", regDom.initilizeDB(second).Title);
@@ -175,6 +176,9 @@ namespace Split_NSF.Tests
             NotesView copied = TestNotes.Session.GetDatabase("", Path.Combine(dest, "Meetings.nsf"), false).GetView("($Meetings)");
             NotesDocument copy = copied.GetFirstDocument();
             Assert.Equal(meeting.UniversalID, copy.UniversalID);
+            string[] names = ((object[])copy.Items).Cast<NotesItem>().Select(item => item.Name).ToArray();
+            Assert.Equal(1, names.Count(name => name == "Subject"));
+            Assert.Equal(1, names.Count(name => name == "$FILE"));
             string extracted = Path.Combine(folder, "extracted.txt");
             copy.GetAttachment("agenda.txt").ExtractFile(extracted);
             Assert.Equal("1. Budget", File.ReadAllText(extracted));
