@@ -75,6 +75,16 @@ namespace Split_NSF.Tests
             string[] report = TestNotes.Report(dest);
             Assert.Equal("Folder Name,Folder Path,Total Mails,Large,Large(1),Sum,Difference", report[0]);
             Assert.Equal("Inbox,\\\\Inbox,15," + first + "," + second + ",15,0", report[1]);
+
+            // A destination that cannot take the file ends with the alert instead of hanging.
+            string notAFolder = Path.Combine(TestNotes.NewFolder(), "NotAFolder");
+            File.WriteAllText(notAFolder, "");
+            using (new System.Threading.Timer(delegate { Environment.FailFast("Split by size hung."); }, null, 120000, System.Threading.Timeout.Infinite))
+            using (frmMainForm form = new frmMainForm(notAFolder, TestNotes.LargeSource.Value))
+            {
+                List<string> alerts = TestNotes.Split(form, step1 => step1.rdbSplitBySize, delegate { form.nudSize.Value = 30; });
+                Assert.Equal(new[] { "Unable to create file on destination path.", Completed }, alerts);
+            }
         }
 
         [Fact]
