@@ -238,7 +238,9 @@ namespace Split_NSF
             m_NsfName = Path.GetFileNameWithoutExtension(p_strDstNSFPath);
             try
             {
-                m_resetEvent = new ManualResetEvent(false);
+                // Starts signalled, so the size check's wait on the first document does not block
+                // before any copy has finished.
+                m_resetEvent = new ManualResetEvent(true);
                 double percentDifference = 0;
 
                 ArrayList arrMailExist = new ArrayList();

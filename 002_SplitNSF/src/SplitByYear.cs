@@ -972,8 +972,9 @@ namespace Split_NSF
                                         // stored note.
                                         m_objDstDoc.Save(true, false, true);
                                     }
-                                    catch (Exception)
+                                    catch (Exception ex)
                                     {
+                                        Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByrear--> AddMailToDest() " + ex.Message);
                                     }
                                     if (m_objDstDoc != null)
                                     {

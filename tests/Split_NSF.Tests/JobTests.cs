@@ -76,14 +76,24 @@ namespace Split_NSF.Tests
             Assert.Equal("Folder Name,Folder Path,Total Mails,Large,Large(1),Sum,Difference", report[0]);
             Assert.Equal("Inbox,\\\\Inbox,15," + first + "," + second + ",15,0", report[1]);
 
-            // A destination that cannot take the file ends with the alert instead of hanging.
-            string notAFolder = Path.Combine(TestNotes.NewFolder(), "NotAFolder");
-            File.WriteAllText(notAFolder, "");
+            // A first document near the size, and a destination that cannot take the file, end
+            // with their alerts instead of hanging.
             using (new System.Threading.Timer(delegate { Environment.FailFast("Split by size hung."); }, null, 120000, System.Threading.Timeout.Infinite))
-            using (frmMainForm form = new frmMainForm(notAFolder, TestNotes.LargeSource.Value))
             {
-                List<string> alerts = TestNotes.Split(form, step1 => step1.rdbSplitBySize, delegate { form.nudSize.Value = 30; });
-                Assert.Equal(new[] { "Unable to create file on destination path.", Completed }, alerts);
+                string big = Path.Combine(TestNotes.NewFolder(), "Big.nsf");
+                TestNotes.AddMail(TestNotes.CreateDatabase(big), "($Inbox)", "Big", new DateTime(2024, 1, 1), new DateTime(2024, 1, 1), 29 * 1024 * 1024);
+                string bigDest = TestNotes.NewFolder();
+                using (frmMainForm form = new frmMainForm(bigDest, big))
+                    Assert.Equal(new[] { Completed }, TestNotes.Split(form, step1 => step1.rdbSplitBySize, delegate { form.nudSize.Value = 30; }));
+                Assert.Equal(new[] { "Big" }, TestNotes.Contents(Path.Combine(bigDest, "Big.nsf"))["($Inbox)"]);
+
+                string notAFolder = Path.Combine(TestNotes.NewFolder(), "NotAFolder");
+                File.WriteAllText(notAFolder, "");
+                using (frmMainForm form = new frmMainForm(notAFolder, TestNotes.LargeSource.Value))
+                {
+                    List<string> alerts = TestNotes.Split(form, step1 => step1.rdbSplitBySize, delegate { form.nudSize.Value = 30; });
+                    Assert.Equal(new[] { "Unable to create file on destination path.", Completed }, alerts);
+                }
             }
         }
 
