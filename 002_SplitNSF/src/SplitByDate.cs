@@ -212,10 +212,6 @@ namespace Split_NSF
                        // Progress step per folder is 99 / folderCount, so the bar reaches 99 after
                        // the last folder.
                        double dSrcDesFoldCounter = (99d / FolderList.Count);
-                       if (dSrcDesFoldCounter < 0)
-                       {
-                           dSrcDesFoldCounter = dSrcDesFoldCounter * -1;
-                       }
 
                        iCounter += dSrcDesFoldCounter;
                        m_percent = Convert.ToInt32(Math.Truncate(iCounter));
@@ -1032,12 +1028,11 @@ namespace Split_NSF
                 {
                     // One worker at a time checks and rolls over the file, reading the path only
                     // once it holds the lock, so a file is started once.
-                    FileInfo objFileInfo = null;
                     try
                     {
                         lock (m_LockObject)
                         {
-                            objFileInfo = new FileInfo(m_strDstNSFAfterPath);
+                            FileInfo objFileInfo = new FileInfo(m_strDstNSFAfterPath);
                             try
                             {
                                 // Rollover check. Above 52613349376 bytes (49 × 1024³ = 49 GiB),
@@ -1100,12 +1095,11 @@ namespace Split_NSF
                 else
                 {
                     // Same rollover rule for the before database, with a "Before_" file name.
-                    FileInfo objFileInfo = null;
                     try
                     {
                         lock (m_LockObject)
                         {
-                            objFileInfo = new FileInfo(m_strDstNSFBeforPath);
+                            FileInfo objFileInfo = new FileInfo(m_strDstNSFBeforPath);
                             try
                             {
                                 if (objFileInfo.Length > 52613349376 )

@@ -255,9 +255,6 @@ namespace Split_NSF
                             // folder brings the bar to 99.
                             double percent = (99.0 / p_ArrFolList.Count);
 
-                            if (percent < 0)
-                                percent = percent * -1;
-
                             aNumber = aNumber + percent;
                             // The running total is truncated, so small steps only move the bar
                             // once they add up to a whole percent.

@@ -260,9 +260,6 @@ namespace Split_NSF
                         // folder brings it to 99. The final jump to 100 is made elsewhere.
                         dDifference = (99d / p_ArrFolList.Count);
 
-                        if (dDifference < 0)
-                            dDifference = dDifference * (-1);
-
                         percentDifference = percentDifference + dDifference;
 
                         // Truncation keeps the value an integer between 0 and 100 for the progress
@@ -1063,15 +1060,9 @@ namespace Split_NSF
 
                         }
 
-                        try
-                        {
-                            m_objMigDoc.Save(true, false, true);
-                        }
-                        catch (Exception ex)
-                        {
-                            // An unsaved copy is neither filed nor counted.
-                            throw;
-                        }
+                        // A failed save goes to the outer catch, so an unsaved copy is neither
+                        // filed nor counted.
+                        m_objMigDoc.Save(true, false, true);
 
                         try
                         {

@@ -219,10 +219,6 @@ namespace Split_NSF
                         // Progress step per folder is 99 / folder count, so the last folder brings
                         // the bar to 99. totalprog is truncated before it is shown.
                         double val = 99.0 / FolderList.Count;
-                        if (val < 0)
-                        {
-                            val = val * -1;
-                        }
                         totalprog += val;
                         m_percent = Convert.ToInt32(Math.Truncate(totalprog));
                         updateProgressBarValue();
