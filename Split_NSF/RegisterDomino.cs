@@ -16,7 +16,7 @@ namespace Split_NSF
     /// Carries a view name and its database as one object, since a background worker accepts a
     /// single argument.
     /// </summary>
-    class bgclass
+    class BackgroundViewArgument
     {
         public string p_strKey;
         public NotesDatabase p_objNotesDB;
@@ -72,9 +72,9 @@ namespace Split_NSF
             return retValue;
         }
 
-        //Get Folder ID
+        //Get Folder Name
 
-        public string ReturnFolderID(string p_strKey, NotesDatabase p_objNotesDB)
+        public string ReturnFolderName(string p_strKey, NotesDatabase p_objNotesDB)
         {
             NotesView objNView = null;
             try
@@ -90,7 +90,7 @@ namespace Split_NSF
                     }
                     catch (Exception ex)
                     {
-                        Message.objLogFile.Error("RegisterDomino -> ReturnFolderID()->GetView -> " + ex.Message);
+                        Message.objLogFile.Error("RegisterDomino -> ReturnFolderName()->GetView -> " + ex.Message);
                         Message.objLogFile.Error(ex.StackTrace);
                         p_strKey = null;
                     }
@@ -106,12 +106,11 @@ namespace Split_NSF
             }
             catch (Exception ex)
             {
-                Message.objLogFile.Error("ReturnFolderID()-> " + ex.Message);
+                Message.objLogFile.Error("ReturnFolderName()-> " + ex.Message);
                 Message.objLogFile.Error(ex.StackTrace);
                 p_strKey = null;
             }
-            // Returns the name that was passed in, not a view ID, and null whenever the view is
-            // absent.
+            // Returns the name that was passed in, or null whenever the view is absent.
             return p_strKey;
         }
 
@@ -142,7 +141,7 @@ namespace Split_NSF
 
         void bggetview_DoWork(object sender, DoWorkEventArgs e)
         {
-            bgclass bg = (bgclass)e.Argument;
+            BackgroundViewArgument bg = (BackgroundViewArgument)e.Argument;
 
             NotesView objNView = null;
             try
@@ -158,7 +157,7 @@ namespace Split_NSF
                     }
                     catch (Exception ex)
                     {
-                        Message.objLogFile.Error("RegisterDomino -> ReturnFolderID()->GetView -> " + ex.Message);
+                        Message.objLogFile.Error("RegisterDomino -> ReturnFolderName()->GetView -> " + ex.Message);
                         Message.objLogFile.Error(ex.StackTrace);
 
                     }
@@ -175,7 +174,7 @@ namespace Split_NSF
             }
             catch (Exception ex)
             {
-                Message.objLogFile.Error("ReturnFolderID()-> " + ex.Message);
+                Message.objLogFile.Error("ReturnFolderName()-> " + ex.Message);
                 Message.objLogFile.Error(ex.StackTrace);
                 m_TmpviewName = null;
             }
@@ -195,108 +194,108 @@ namespace Split_NSF
         /// <returns></returns>
         public ArrayList GetALLFolders(NotesDatabase p_ObjDB)
         {
-            ArrayList m_Attlist = new ArrayList();
+            ArrayList folderList = new ArrayList();
             object[] views = null;
 
-            //Adding Default Folder ID into Arraylist.
+            //Adding Default Folder Names into Arraylist.
             Message.objLogFile.Debug("getting Default Folder");
-            string strViewID = null;
+            string strViewName = null;
 
             /// For ALL
-            strViewID = ReturnFolderID("($All)", p_ObjDB);
+            strViewName = ReturnFolderName("($All)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
 
-            strViewID = null;
+            strViewName = null;
 
 
             //For Sent
-            strViewID = ReturnFolderID("($Sent)", p_ObjDB);
+            strViewName = ReturnFolderName("($Sent)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
 
-            strViewID = null;
+            strViewName = null;
 
             //For Deleted Items
-            strViewID = ReturnFolderID("($Trash)", p_ObjDB);
+            strViewName = ReturnFolderName("($Trash)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
 
             //For Inbox
-            strViewID = ReturnFolderID("($Inbox)", p_ObjDB);
+            strViewName = ReturnFolderName("($Inbox)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
 
 
             //For Junk Mail
-            strViewID = ReturnFolderID("($JunkMail)", p_ObjDB);
+            strViewName = ReturnFolderName("($JunkMail)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
             //For Drafts
-            strViewID = ReturnFolderID("($Drafts)", p_ObjDB);
+            strViewName = ReturnFolderName("($Drafts)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
                        //For Meetings
-            strViewID = ReturnFolderID("($Meetings)", p_ObjDB);
+            strViewName = ReturnFolderName("($Meetings)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
             //For Contacts
-            strViewID = ReturnFolderID("($People)", p_ObjDB);
+            strViewName = ReturnFolderName("($People)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
             //For Task
-            strViewID = ReturnFolderID("($ToDo)", p_ObjDB);
+            strViewName = ReturnFolderName("($ToDo)", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
             //For member of  contact
-            strViewID = ReturnFolderID("My Contacts", p_ObjDB);
+            strViewName = ReturnFolderName("My Contacts", p_ObjDB);
 
-            if (strViewID != null)
+            if (strViewName != null)
             {
-                m_Attlist.Add(strViewID);
+                folderList.Add(strViewName);
             }
-            strViewID = null;
+            strViewName = null;
 
 
             Message.objLogFile.Debug("getting Default Folder Complete");
@@ -328,7 +327,6 @@ namespace Split_NSF
                             {
                                 continue;
                             }
-                            string views1 = m_objView.Name;
 
                             /// Done for the two bizzare folders whuch were not being resturned by "IsFolder"
                             if (m_objView != null)
@@ -337,25 +335,25 @@ namespace Split_NSF
                                 // report them as folders.
                                 if (m_objView.Name == "(Recent Contacts)" || m_objView.Name == "My Contacts")
                                 {
-                                    if (!m_Attlist.Contains(m_objView.Name))
+                                    if (!folderList.Contains(m_objView.Name))
                                     {
                                         Message.objLogFile.Debug("\n\n\n Get View of= " + m_objView.Name);
-                                        m_Attlist.Add(m_objView.Name);
+                                        folderList.Add(m_objView.Name);
                                     }
                                 }
 
                                 try
                                 {
-                                    if (m_objView != null && m_objView.IsFolder && !m_Attlist.Contains(m_objView.Name))
+                                    if (m_objView != null && m_objView.IsFolder && !folderList.Contains(m_objView.Name))
                                     {
                                         Message.objLogFile.Debug("\n\n\n Get View of= " + m_objView.Name);
-                                        strViewID = ReturnFolderID(m_objView.Name, p_ObjDB);
+                                        strViewName = ReturnFolderName(m_objView.Name, p_ObjDB);
 
-                                        if (strViewID != null)
+                                        if (strViewName != null)
                                         {
-                                            m_Attlist.Add(strViewID);
+                                            folderList.Add(strViewName);
                                         }
-                                        strViewID = null;
+                                        strViewName = null;
                                     }
                                 }
                                 catch (Exception exce)
@@ -366,7 +364,7 @@ namespace Split_NSF
                                     // list rather than a partial one.
                                     if (exce.Message.Contains("External component has thrown an exception.") || exce.Message.Contains(" Access to data denied"))
                                     {
-                                        m_Attlist.Clear();
+                                        folderList.Clear();
                                         break;
                                     }
                                 }
@@ -376,16 +374,16 @@ namespace Split_NSF
                                     
                                     // This second pass differs from the first only in also
                                     // rejecting names that start with "($".
-                                    if (m_objView != null && m_objView.IsFolder && !m_objView.Name.StartsWith("($") && !m_Attlist.Contains(m_objView.Name))
+                                    if (m_objView != null && m_objView.IsFolder && !m_objView.Name.StartsWith("($") && !folderList.Contains(m_objView.Name))
                                     {
                                         Message.objLogFile.Debug("\n\n\n Get View of= " + m_objView.Name);
-                                        strViewID = ReturnFolderID(m_objView.Name, p_ObjDB);
+                                        strViewName = ReturnFolderName(m_objView.Name, p_ObjDB);
 
-                                        if (strViewID != null)
+                                        if (strViewName != null)
                                         {
-                                            m_Attlist.Add(strViewID);
+                                            folderList.Add(strViewName);
                                         }
-                                        strViewID = null;
+                                        strViewName = null;
                                     }
                                 }
                                 catch (Exception exe)
@@ -394,7 +392,7 @@ namespace Split_NSF
                                     Message.objLogFile.Error(exe.StackTrace);
                                     if (exe.Message.Contains("External component has thrown an exception.") || exe.Message.Contains(" Access to data denied"))
                                     {
-                                        m_Attlist.Clear();
+                                        folderList.Clear();
                                         break;
                                     }
                                 }
@@ -424,7 +422,7 @@ namespace Split_NSF
             {
                 // Any failure outside the loop also returns an empty list and releases the
                 // database.
-                m_Attlist.Clear();
+                folderList.Clear();
                 if (p_ObjDB != null)
                 {
                     Marshal.ReleaseComObject(p_ObjDB);
@@ -438,8 +436,8 @@ namespace Split_NSF
 
 
 
-            // Holds names, not IDs; an empty list means none were found or the scan was aborted.
-            return m_Attlist;
+            // An empty list means none were found or the scan was aborted.
+            return folderList;
         }
 
 
@@ -452,8 +450,8 @@ namespace Split_NSF
         /// <param name="p_putInFolder"></param>
         public void InitFolderProperties(ref ThreadParam p_objth, ref string p_putInFolder)
         {
-            String mapiValues = "";
-            string Miscellaneous = "";
+            String putInFolder = "";
+            string folderKey = "";
             string fol = p_objth.t_PutInFolder;
 
             try
@@ -480,55 +478,55 @@ namespace Split_NSF
                 {
                     if (p_objth.t_PutInFolder == "My Contacts")
                     {
-                        Miscellaneous = "My Contacts";
+                        folderKey = "My Contacts";
                     }
                     else
-                        Miscellaneous = p_objth.t_PutInFolder.Substring(2, p_objth.t_PutInFolder.Length - 3);
+                        folderKey = p_objth.t_PutInFolder.Substring(2, p_objth.t_PutInFolder.Length - 3);
 
                 }
 
                 //Priority Enum defined in Conigartion File.
-                mapiValues = ConfigurationManager.AppSettings[Miscellaneous];
+                putInFolder = ConfigurationManager.AppSettings[folderKey];
 
                 // Known system names are mapped back to their bracketed form. "Meetings" also
                 // forces the mapped value, and anything else uses the folder name for both.
-                switch (Miscellaneous)
+                switch (folderKey)
                 {
                     case "Sent":
-                        Miscellaneous = "($Sent)";
+                        folderKey = "($Sent)";
                         break;
                     case "All":
-                        Miscellaneous = "($All)";
+                        folderKey = "($All)";
                         break;
                     case "Inbox":
-                        Miscellaneous = "($Inbox)";
+                        folderKey = "($Inbox)";
                         break;
                     case "Trash":
-                        Miscellaneous = "($Trash)";
+                        folderKey = "($Trash)";
                         break;
                     case "Journal":
-                        Miscellaneous = "($Journal)";
+                        folderKey = "($Journal)";
                         break;
                     case "JunkMail":
-                        Miscellaneous = "($JunkMail)";
+                        folderKey = "($JunkMail)";
                         break;
                     case "Drafts":
-                        Miscellaneous = "($Drafts)";
+                        folderKey = "($Drafts)";
                         break;
                     case "Meetings":
-                        Miscellaneous = "($Meetings)";
-                        mapiValues = "($Meetings)";
+                        folderKey = "($Meetings)";
+                        putInFolder = "($Meetings)";
                         break;
                     case "ToDo":
-                        Miscellaneous = "($ToDo)";
+                        folderKey = "($ToDo)";
                         break;
                     case "Alarms":
-                        Miscellaneous = "($Alarms)";
+                        folderKey = "($Alarms)";
                         break;
 
                     default:
-                        Miscellaneous = p_objth.t_PutInFolder;
-                        mapiValues = p_objth.t_PutInFolder;
+                        folderKey = p_objth.t_PutInFolder;
+                        putInFolder = p_objth.t_PutInFolder;
                         break;
                 }
 
@@ -545,7 +543,7 @@ namespace Split_NSF
             }
             // Passed out even if an exception was caught, so a failure still hands back the last
             // value computed.
-            p_putInFolder = mapiValues;
+            p_putInFolder = putInFolder;
         }
 
 
@@ -560,14 +558,13 @@ namespace Split_NSF
         public string createEmptyNSFfile(string p_fileName, string p_strDstPath, string p_strTemplate)
         {
             Message.objLogFile.Debug("\n\n " + p_fileName + "    " + p_strDstPath + "\n\n");
-            char lReplace = '\\';
-            NotesDatabase NSFdest = null;
+            NotesDatabase templateDB = null;
 
             try
             {
                 // Backslashes are replaced before the extension is taken off, so a full path
                 // becomes one flat file name.
-                p_fileName = p_fileName.Replace(lReplace, '_');
+                p_fileName = p_fileName.Replace('\\', '_');
 
                 p_fileName = Path.GetFileNameWithoutExtension(p_fileName);
                 p_fileName += ".nsf";
@@ -583,12 +580,12 @@ namespace Split_NSF
                 String DsnNameCheck = "";
                 if (m_objNotesSession != null)
                 {
-                    string CurretServerString = "";
+                    string templateName = "";
 
                     // Only the "Names" template uses the personal address book template; every
                     // other value uses the client's default mail template.
-                    if (p_strTemplate != "Names") { CurretServerString = m_objNotesSession.GetEnvironmentString("DefaultMailTemplate", true); }
-                    else { CurretServerString = "PERNAMES.NTF"; }
+                    if (p_strTemplate != "Names") { templateName = m_objNotesSession.GetEnvironmentString("DefaultMailTemplate", true); }
+                    else { templateName = "PERNAMES.NTF"; }
 
 
 
@@ -596,8 +593,8 @@ namespace Split_NSF
                     try
                     {
                         // An empty server name opens the template from the local client; on
-                        // failure NSFdest stays null.
-                        NSFdest = m_objNotesSession.GetDatabase("", CurretServerString.Trim(), true);
+                        // failure templateDB stays null.
+                        templateDB = m_objNotesSession.GetDatabase("", templateName.Trim(), true);
                     }
                     catch (Exception ex)
                     {
@@ -643,15 +640,15 @@ namespace Split_NSF
                 {
                     // Copies the template's design only, with no documents, into the unique path
                     // and titles it after the file name.
-                    newdb = NSFdest.CreateCopy("", p_strDstPath, 13369344);
+                    newdb = templateDB.CreateCopy("", p_strDstPath, 13369344);
                     newdb.Title = Path.GetFileNameWithoutExtension(p_strDstPath);
                 }
                 // Both COM objects are released here, so callers get back a path only, not a
                 // database handle.
-                if (NSFdest != null)
+                if (templateDB != null)
                 {
-                    Marshal.ReleaseComObject(NSFdest);
-                    NSFdest = null;
+                    Marshal.ReleaseComObject(templateDB);
+                    templateDB = null;
                 }
 
                 if (newdb != null)
@@ -682,20 +679,20 @@ namespace Split_NSF
             string sVersion = string.Empty;
             // CurVer under the COM class root gives the versioned ProgID of the installed client
             // session class.
-            string viewPath = "Lotus.NotesSession\\CurVer";
+            string keyPath = "Lotus.NotesSession\\CurVer";
             try
             {
-                RegistryKey rkView = Registry.ClassesRoot.OpenSubKey(viewPath);
-                if (rkView == null)
+                RegistryKey curVerKey = Registry.ClassesRoot.OpenSubKey(keyPath);
+                if (curVerKey == null)
                     return sVersion;
-                string[] viewValues = rkView.GetValueNames();
+                string[] valueNames = curVerKey.GetValueNames();
                 // Only the first value is read; a key with no values gives an empty version.
-                foreach (string valuename in viewValues)
+                foreach (string valuename in valueNames)
                 {
-                    sVersion = rkView.GetValue(valuename).ToString();
+                    sVersion = curVerKey.GetValue(valuename).ToString();
                     break;
                 }
-                rkView.Close();
+                curVerKey.Close();
 
             }
             catch (Exception ex)
