@@ -766,7 +766,7 @@ namespace Split_NSF
             }
             return m_objNotesSession;
         }
-        public NotesDatabase initilizeDB(string p_File)
+        public NotesDatabase initializeDB(string p_File)
         {
             NotesDatabase m_ObjNotesDB = null;
             try
@@ -784,7 +784,7 @@ namespace Split_NSF
             }
             catch (Exception ex)
             {
-                Message.objLogFile.Error("RegisterDomino -> initilizeDB()-> " + ex.Message);
+                Message.objLogFile.Error("RegisterDomino -> initializeDB()-> " + ex.Message);
                 Message.objLogFile.Error(ex.StackTrace);
             }
             return m_ObjNotesDB;

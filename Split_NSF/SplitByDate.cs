@@ -1069,7 +1069,7 @@ namespace Split_NSF
                                             m_strDstNSFAfterPath = m_objregDom.createEmptyNSFfile("After_" + e, m_DestinationPath, strtemplatename);
                                             m_aftercnt = 0;
                                             objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_strDstNSFAfterPath));
-                                            m_objNotesDBDstAfterDt = m_objregDom.initilizeDB(m_strDstNSFAfterPath);                                            
+                                            m_objNotesDBDstAfterDt = m_objregDom.initializeDB(m_strDstNSFAfterPath);                                            
                                         }
                                     }
                                 }
@@ -1127,7 +1127,7 @@ namespace Split_NSF
                                             m_beforcnt = 0;
                                             m_strDstNSFBeforPath = m_objregDom.createEmptyNSFfile("Before_" + e, m_DestinationPath, strtemplatename);
                                             objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_strDstNSFBeforPath));
-                                            m_objNotesDBDstBeforDt = m_objregDom.initilizeDB(m_strDstNSFBeforPath);
+                                            m_objNotesDBDstBeforDt = m_objregDom.initializeDB(m_strDstNSFBeforPath);
                                         }
                                     }
                                 }
@@ -1303,13 +1303,13 @@ namespace Split_NSF
                     }
                     m_strDstNSFBeforPath = m_objregDom.createEmptyNSFfile("Before_" + e.ToString(), f_destNSFPath, strtemplatename);
                     
-                    m_objNotesDBDstBeforDt = m_objregDom.initilizeDB(m_strDstNSFBeforPath);
+                    m_objNotesDBDstBeforDt = m_objregDom.initializeDB(m_strDstNSFBeforPath);
                     Message.objLogFile.Debug("\n\n" + m_strDstNSFBeforPath + "  File created..... \n\n");
 
                     Message.objLogFile.Debug(" File creating.........");
                     
                     m_strDstNSFAfterPath = m_objregDom.createEmptyNSFfile("After_" + e.ToString(), f_destNSFPath, strtemplatename);
-                    m_objNotesDBDstAfterDt = m_objregDom.initilizeDB(m_strDstNSFAfterPath);
+                    m_objNotesDBDstAfterDt = m_objregDom.initializeDB(m_strDstNSFAfterPath);
                     Message.objLogFile.Debug("\n\n" + m_strDstNSFAfterPath + "  File created..... \n\n");
 
 

@@ -377,7 +377,7 @@ namespace Split_NSF
                                         // measured and whose name is shown.
                                         dstNSFPath = objregDom.createEmptyNSFfile(dstNSFfileName, dstNSFPath, src_nsftemplate);
                                         m_NsfName = Path.GetFileName(dstNSFPath);
-                                        m_objNotesDBDst = objregDom.initilizeDB(dstNSFPath);
+                                        m_objNotesDBDst = objregDom.initializeDB(dstNSFPath);
                                         objMailDoc = objNotesView.GetFirstDocument();
 
                                         updateLabels();
@@ -505,7 +505,7 @@ namespace Split_NSF
                                                                             iAddedMails = 0;
                                                                             // m_objNotesDBDst is replaced here, and copy jobs
                                                                             // queued after this point write to the new database.
-                                                                            m_objNotesDBDst = objregDom.initilizeDB(dstNSFPath);
+                                                                            m_objNotesDBDst = objregDom.initializeDB(dstNSFPath);
                                                                         }
 
                                                                     }

@@ -493,7 +493,7 @@ namespace Split_NSF
                                                                     f_ifileCnt = 0;
                                                                     m_iflMails = 0;
 
-                                                                    m_objNotesDBDst = objregDom.initilizeDB(p_strDstNSFPath);
+                                                                    m_objNotesDBDst = objregDom.initializeDB(p_strDstNSFPath);
                                                                 }
 
                                                             }

@@ -864,7 +864,7 @@ namespace Split_NSF
                                                         // report table, so a year split across several files
                                                         // shows one count per file.
                                                         objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_destNsfPath));
-                                                        objNotesDBdst = m_objregDom.initilizeDB(m_destNsfPath);
+                                                        objNotesDBdst = m_objregDom.initializeDB(m_destNsfPath);
                                                         m_yearandFileName[f_dt] = m_destNsfPath;
                                                         m_yearandNotesObjDict[f_dt] = objNotesDBdst;
                                                         m_yearandCountDict[f_dt] = 0;
@@ -1282,7 +1282,7 @@ namespace Split_NSF
                             }
                             
                             m_destNsfPath = m_objregDom.createEmptyNSFfile("NSF_" + f_date, m_DestinationPath, strTemplateType);
-                            notesDBdst = m_objregDom.initilizeDB(m_destNsfPath);
+                            notesDBdst = m_objregDom.initializeDB(m_destNsfPath);
                             m_yearandNotesObjDict[f_date] = notesDBdst;
                             m_yearandCountDict[f_date] = 0;
                             objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_destNsfPath));

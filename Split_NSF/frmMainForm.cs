@@ -290,7 +290,7 @@ namespace Split_NSF
                     Util.ShowAlert("PrinoVex", "PrinoVex NSF Split", "Lotus Notes client is not found. Please install Lotus Notes and try it again.", Choice.OK, IconType.Information);
                     return;
                 }
-                NotesDatabase objSrcDB = objRegDom.initilizeDB(m_srcPath);
+                NotesDatabase objSrcDB = objRegDom.initializeDB(m_srcPath);
                 if (objSrcDB == null)
                 {
                     Util.ShowAlert("PrinoVex", "PrinoVex NSF Split", "Unable to open the source NSF file.", Choice.OK, IconType.Information);
@@ -306,7 +306,7 @@ namespace Split_NSF
                     case SplitOption.Size:
                         string strTemplate = objSrcDB.IsPrivateAddressBook ? "Names" : "DefaultMailTemplate";
                         string strDstPath = objRegDom.createEmptyNSFfile(Path.GetFileName(m_srcPath), m_destPath, strTemplate);
-                        new SplitBySize(SplitStatusControl).splitBySize(objSrcDB, objRegDom.initilizeDB(strDstPath), strDstPath, (int)nudSize.Value, m_srcPath, folderList, objRegDom);
+                        new SplitBySize(SplitStatusControl).splitBySize(objSrcDB, objRegDom.initializeDB(strDstPath), strDstPath, (int)nudSize.Value, m_srcPath, folderList, objRegDom);
                         break;
                     case SplitOption.Date:
                         new SplitByDate(SplitStatusControl).splitByDate(dtpDate.Value, objSrcDB, m_destPath, m_srcPath, folderList, objRegDom);

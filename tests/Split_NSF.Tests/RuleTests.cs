@@ -70,9 +70,9 @@ namespace Split_NSF.Tests
 
             Assert.Equal(new[] { "Mail.nsf", "Mail(1).nsf", "Mail(2).nsf", "Contacts_Work.nsf" }, new[] { first, second, third, names }.Select(Path.GetFileName));
             Assert.Null(regDom.createEmptyNSFfile("Mail.nsf", first, "DefaultMailTemplate"));
-            Assert.False(regDom.initilizeDB(third).IsPrivateAddressBook);
-            Assert.True(regDom.initilizeDB(names).IsPrivateAddressBook);
-            Assert.Equal("Mail(1)", regDom.initilizeDB(second).Title);
+            Assert.False(regDom.initializeDB(third).IsPrivateAddressBook);
+            Assert.True(regDom.initializeDB(names).IsPrivateAddressBook);
+            Assert.Equal("Mail(1)", regDom.initializeDB(second).Title);
         }
 
         [Fact]
@@ -108,7 +108,7 @@ namespace Split_NSF.Tests
             foreach (string folder in new[] { "Projects", "($Alarms)", "($Inbox)", "Archive\\2023", "($All)", "($Sent)" })
                 db.EnableFolder(folder);
 
-            ArrayList folders = regDom.GetALLFolders(regDom.initilizeDB(path));
+            ArrayList folders = regDom.GetALLFolders(regDom.initializeDB(path));
 
             Assert.Equal(new[] { "($All)", "($Sent)", "($Inbox)", "Projects", "Archive\\2023" }, folders.Cast<string>());
         }
@@ -138,7 +138,7 @@ namespace Split_NSF.Tests
             string source = TestNotes.LargeSource.Value;
             RegisterDomino regDom = new RegisterDomino();
             Assert.True(regDom.LoadDLLOnce());
-            NotesDatabase srcDB = regDom.initilizeDB(source);
+            NotesDatabase srcDB = regDom.initializeDB(source);
             string dest = TestNotes.NewFolder();
 
             new SplitByFolder(new SplitStatus()).splitByFolder(srcDB, dest, source, 30, regDom.GetALLFolders(srcDB), regDom);
@@ -168,7 +168,7 @@ namespace Split_NSF.Tests
             meeting.PutInFolder("($Meetings)", true);
             RegisterDomino regDom = new RegisterDomino();
             Assert.True(regDom.LoadDLLOnce());
-            NotesDatabase srcDB = regDom.initilizeDB(source);
+            NotesDatabase srcDB = regDom.initializeDB(source);
             string dest = TestNotes.NewFolder();
 
             new SplitByFolder(new SplitStatus()).splitByFolder(srcDB, dest, source, 30, regDom.GetALLFolders(srcDB), regDom);
