@@ -376,10 +376,10 @@ namespace Split_NSF
         /// The argument order (destination, size, source) differs from the field order, so callers
         /// must pass the destination path first.
         /// </summary>
-        public ThreadDataSingleThread(string f_destPSTPath, int f_selSize, string p_SrcPath)
+        public ThreadDataSingleThread(string f_destNSFPath, int f_selSize, string p_SrcPath)
         {
             m_SrcNSFPath = p_SrcPath;
-            m_destNSFPath = f_destPSTPath;
+            m_destNSFPath = f_destNSFPath;
             m_selSize = f_selSize;
         }
     }

@@ -95,7 +95,7 @@ namespace Split_NSF
         private Object m_LockObject = new Object();
 
 
-        internal delegate void UpdateItemCountByDate(long itemCount, string folderName, string pstName);
+        internal delegate void UpdateItemCountByDate(long itemCount, string folderName, string nsfName);
         public event UpdateItemCountByDate itemCntByDateEvent;
 
         internal delegate void EnableHelp();
@@ -1345,9 +1345,9 @@ namespace Split_NSF
         /// Invoked directly from the copy loop on the UI thread. It also serves as the handler for
         /// itemCntByDateEvent.
         /// </summary>
-        public void incrementItemCountByDate(long itemCnt, string folderName, string pstName)
+        public void incrementItemCountByDate(long itemCnt, string folderName, string nsfName)
         {
-            SplitStatusControl.UpdateItemCntByDate(itemCnt, folderName, pstName);
+            SplitStatusControl.UpdateItemCntByDate(itemCnt, folderName, nsfName);
         }
 
         /// <summary>

@@ -28,9 +28,9 @@ namespace Split_NSF
         /// Progress callbacks raised towards the SplitStatus control. The constructor wires each
         /// one to a local handler that forwards to that control.
         /// </summary>
-        internal delegate void UpdateItemCount(Int64 p_itemCount, string p_folderName, string p_pstName);
+        internal delegate void UpdateItemCount(Int64 p_itemCount, string p_folderName, string p_nsfName);
 
-        internal delegate void UpdateItemCountByDate(Int64 itemCount, string folderName, string pstName);
+        internal delegate void UpdateItemCountByDate(Int64 itemCount, string folderName, string nsfName);
 
         internal delegate void PercentIncrement();
 
@@ -1093,14 +1093,14 @@ namespace Split_NSF
         #region "Event 'n' Delegates"
 
 
-        private void SplitByFolder_eUpdateItemCount(Int64 p_itemCount, string p_folderName, string p_pstName)
+        private void SplitByFolder_eUpdateItemCount(Int64 p_itemCount, string p_folderName, string p_nsfName)
         {
-            SplitStatusControl.UpdateItemCntByDate(p_itemCount, p_folderName, p_pstName);
+            SplitStatusControl.UpdateItemCntByDate(p_itemCount, p_folderName, p_nsfName);
         }
 
-        public void incrementItemCountByDate(Int64 itemCnt, string folderName, string pstName)
+        public void incrementItemCountByDate(Int64 itemCnt, string folderName, string nsfName)
         {
-            SplitStatusControl.UpdateItemCntByDate(itemCnt, folderName, pstName);
+            SplitStatusControl.UpdateItemCntByDate(itemCnt, folderName, nsfName);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Split_NSF
         internal delegate void PercentIncrement();
         internal delegate void LabelUpdate();
         internal delegate void OnHideProgressBar();
-        internal delegate void UpdateItemCountByDate(long itemCount, string folderName, string pstName);
+        internal delegate void UpdateItemCountByDate(long itemCount, string folderName, string nsfName);
         internal delegate void EnableHelp();
         internal delegate void CompareCSVEntry(ArrayList ArrRowValue);
 

@@ -56,7 +56,7 @@ namespace Split_NSF
         internal delegate void OnHideProgressBar();
         public event OnHideProgressBar HideProgressBarEvent;
 
-        internal delegate void UpdateItemCountByYear(long itemCount, string folderName, string pstName);
+        internal delegate void UpdateItemCountByYear(long itemCount, string folderName, string nsfName);
         public event UpdateItemCountByYear itemCountByYearEvent;
 
         internal delegate void EnableHelp();
@@ -1300,9 +1300,9 @@ namespace Split_NSF
 
         #region Event Methods with Delegate function
 
-        public void incrementItemCountByYear(long itemCount, string folderName, string pstName)
+        public void incrementItemCountByYear(long itemCount, string folderName, string nsfName)
         {
-            SplitStatusControl.UpdateItemCntByDate(itemCount, folderName, pstName);
+            SplitStatusControl.UpdateItemCntByDate(itemCount, folderName, nsfName);
         }
 
 
