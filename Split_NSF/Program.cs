@@ -21,8 +21,8 @@ namespace Split_NSF
             // any other count exits at once with no window.
             if (args.Length == 2)
             {
-                string m_destPath = args[0];
-                string m_selPath = args[1];
+                string destPath = args[0];
+                string srcPath = args[1];
 
                 // Only one instance may run; a second one shows an alert and exits before any UI
                 // starts.
@@ -36,7 +36,7 @@ namespace Split_NSF
                 Application.EnableVisualStyles();
                 // Must run before any window is created, or the call throws.
                 Application.SetCompatibleTextRenderingDefault(false);
-                Application.Run(new frmMainForm(m_destPath, m_selPath));
+                Application.Run(new frmMainForm(destPath, srcPath));
 
                 //Start With Command Line Argument.
             }
