@@ -114,7 +114,7 @@ namespace Split_NSF
             SplitStatusControl = f_SplitStatusControl;
             percentEvent += new PercentIncrement(updateProgressBarValue);
            labelEvent   += new LabelUpdate(updateLabels);
-            hideProgressBarEvent += new OnHideProgressBar(SplitBySize_hideProgressBarEvent);
+            hideProgressBarEvent += new OnHideProgressBar(SplitByDate_hideProgressBarEvent);
             itemCntByDateEvent += new UpdateItemCountByDate(incrementItemCountByDate);
         }
 
@@ -288,7 +288,7 @@ namespace Split_NSF
                                 {
                                     try
                                     {
-                                        iCount = (int)m_objnoteViewsSrc.AllEntries.Count;
+                                        iCount = m_objnoteViewsSrc.AllEntries.Count;
                                     }
                                     catch (Exception)
                                     {
@@ -376,7 +376,7 @@ namespace Split_NSF
                                                     // throw. The empty catch then keeps the last
                                                     // candidate name.
                                                     string _tmpPutInFolderName = strPutInFolder;
-                                                    int foldername = 1;
+                                                    int folderNumber = 1;
                                                     while (true)
                                                     {
                                                         if (objFolderList.Count == 0)
@@ -389,26 +389,26 @@ namespace Split_NSF
                                                             if (_tmpPutInFolderName == "Sent")
                                                             {
                                                                 _tmpPutInFolderName = "Sent(1)";
-                                                                foldername += 1;
+                                                                folderNumber += 1;
                                                             }
 
                                                             if (_tmpPutInFolderName == "Drafts")
                                                             {
                                                                 _tmpPutInFolderName = "Drafts(1)";
-                                                                foldername += 1;
+                                                                folderNumber += 1;
                                                             }
 
                                                             if (_tmpPutInFolderName == "Calendar")
                                                             {
                                                                 _tmpPutInFolderName = "Calendar(1)";
-                                                                foldername += 1;
+                                                                folderNumber += 1;
                                                             }
 
                                                             if (objFolderList.Contains(_tmpPutInFolderName))
                                                             {
                                                                 _tmpPutInFolderName = _tmpPutInFolderName.Substring(0, _tmpPutInFolderName.LastIndexOf('('));
-                                                                _tmpPutInFolderName = _tmpPutInFolderName + "(" + foldername + ")";
-                                                                foldername += 1;
+                                                                _tmpPutInFolderName = _tmpPutInFolderName + "(" + folderNumber + ")";
+                                                                folderNumber += 1;
                                                             }
                                                             else
                                                             {
@@ -747,9 +747,7 @@ namespace Split_NSF
             {
                 // Only the date parts are compared, so a document timed 23:59 on the selected day
                 // counts as on the day and goes to the after database.
-                DateTime tempDt = Convert.ToDateTime(m_UserSelectedDate.Date);
-                DateTime tempDt2 = Convert.ToDateTime(dtMsgCreated.Date);
-                iCompareDate = DateTime.Compare(tempDt2, tempDt);
+                iCompareDate = DateTime.Compare(dtMsgCreated.Date, m_UserSelectedDate.Date);
             }
             catch (Exception exc)
             {
@@ -944,7 +942,7 @@ namespace Split_NSF
                 #region For Source Modified Time to Destination Modified Time
                 {
                     // LastModified is stored as text in a "Modified" item.
-                    string strLastModified = ((object)p_srcobjnotesdoc.LastModified).ToString();
+                    string strLastModified = p_srcobjnotesdoc.LastModified.ToString();
                     CalDoc.AppendItemValue("Modified", strLastModified);
                     CalDoc.Save(true, true, false);
                 }
@@ -1019,7 +1017,7 @@ namespace Split_NSF
         /// </summary>
         public void AddMailToDest(object objThread)
         {
-            NotesDocument objTempPickcopyadd = null;
+            NotesDocument objDstDoc = null;
             NotesDatabase objnotesdbdst = null;            
             try
             {
@@ -1043,11 +1041,10 @@ namespace Split_NSF
                                 // it distinct from the full file.
                                 if (objFileInfo.Length > 52613349376 )
                                 {
-                                    long m_sourcelength = objFileInfo.Length + ((NotesDocument)objprop.t_CurrentDoc).Size;
-                                    if (m_sourcelength >= 53687091200)
+                                    long newLength = objFileInfo.Length + objprop.t_CurrentDoc.Size;
+                                    if (newLength >= 53687091200)
                                     {                                        
-                                        string e = "";
-                                        e = m_UserSelectedDate.Date.ToString("dd-MM-yyyy");
+                                        string strDate = m_UserSelectedDate.Date.ToString("dd-MM-yyyy");
 
                                         if (m_objregDom != null)
                                         {
@@ -1066,7 +1063,7 @@ namespace Split_NSF
                                             // column before the path changes. The new file gets
                                             // its own report column, starting again at 0.
                                             objdtRow[Path.GetFileNameWithoutExtension(m_strDstNSFAfterPath)] = m_aftercnt;
-                                            m_strDstNSFAfterPath = m_objregDom.createEmptyNSFfile("After_" + e, m_DestinationPath, strtemplatename);
+                                            m_strDstNSFAfterPath = m_objregDom.createEmptyNSFfile("After_" + strDate, m_DestinationPath, strtemplatename);
                                             m_aftercnt = 0;
                                             objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_strDstNSFAfterPath));
                                             m_objNotesDBDstAfterDt = m_objregDom.initializeDB(m_strDstNSFAfterPath);                                            
@@ -1104,11 +1101,10 @@ namespace Split_NSF
                             {
                                 if (objFileInfo.Length > 52613349376 )
                                 {
-                                    long m_sourcelength = objFileInfo.Length + ((NotesDocument)objprop.t_CurrentDoc).Size;
-                                    if (m_sourcelength >= 53687091200)
+                                    long newLength = objFileInfo.Length + objprop.t_CurrentDoc.Size;
+                                    if (newLength >= 53687091200)
                                     {
-                                        string e = "";
-                                        e = m_UserSelectedDate.Date.ToString("dd-MM-yyyy");
+                                        string strDate = m_UserSelectedDate.Date.ToString("dd-MM-yyyy");
 
                                         if (m_objregDom != null)
                                         {
@@ -1125,7 +1121,7 @@ namespace Split_NSF
 
                                             objdtRow[Path.GetFileNameWithoutExtension(m_strDstNSFBeforPath)] = m_beforcnt;
                                             m_beforcnt = 0;
-                                            m_strDstNSFBeforPath = m_objregDom.createEmptyNSFfile("Before_" + e, m_DestinationPath, strtemplatename);
+                                            m_strDstNSFBeforPath = m_objregDom.createEmptyNSFfile("Before_" + strDate, m_DestinationPath, strtemplatename);
                                             objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_strDstNSFBeforPath));
                                             m_objNotesDBDstBeforDt = m_objregDom.initializeDB(m_strDstNSFBeforPath);
                                         }
@@ -1163,16 +1159,16 @@ namespace Split_NSF
                             {
                                 // The new document takes the source universal ID, so the meeting
                                 // keeps its identity in the destination database.
-                                objTempPickcopyadd = (NotesDocument)objnotesdbdst.CreateDocument();
-                                ((NotesDocument)objTempPickcopyadd).UniversalID = objprop.t_CurrentDoc.UniversalID;
-                                assignallproperties(ref objTempPickcopyadd, objprop.t_CurrentDoc);
+                                objDstDoc = objnotesdbdst.CreateDocument();
+                                objDstDoc.UniversalID = objprop.t_CurrentDoc.UniversalID;
+                                assignallproperties(ref objDstDoc, objprop.t_CurrentDoc);
                                 // Copied last, so the source's items replace the ones just
                                 // appended instead of standing beside them.
-                                objprop.t_CurrentDoc.CopyAllItems(objTempPickcopyadd, true);
+                                objprop.t_CurrentDoc.CopyAllItems(objDstDoc, true);
                             }
                             else
                             {
-                                objTempPickcopyadd = objprop.t_CurrentDoc.CopyToDatabase(objnotesdbdst);
+                                objDstDoc = objprop.t_CurrentDoc.CopyToDatabase(objnotesdbdst);
                             }
                         }
                         else
@@ -1181,7 +1177,7 @@ namespace Split_NSF
                             {
                                 if (objprop.t_PutInFolder == "($ToDo)")
                                 {
-                                   objTempPickcopyadd = objprop.t_CurrentDoc.CopyToDatabase(objnotesdbdst);
+                                   objDstDoc = objprop.t_CurrentDoc.CopyToDatabase(objnotesdbdst);
                                 }
                                 else
                                 {
@@ -1189,12 +1185,12 @@ namespace Split_NSF
                                     {
                                         // If CopyToDatabase fails, a blank document is created and
                                         // the items are copied into it instead.
-                                        objTempPickcopyadd = objprop.t_CurrentDoc.CopyToDatabase(objnotesdbdst);
+                                        objDstDoc = objprop.t_CurrentDoc.CopyToDatabase(objnotesdbdst);
                                     }
                                     catch (Exception)
                                     {
-                                        objTempPickcopyadd = (NotesDocument)objnotesdbdst.CreateDocument();
-                                        objprop.t_CurrentDoc.CopyAllItems(objTempPickcopyadd, false);                                            
+                                        objDstDoc = objnotesdbdst.CreateDocument();
+                                        objprop.t_CurrentDoc.CopyAllItems(objDstDoc, false);                                            
                                     }
                                 }
                             }
@@ -1203,30 +1199,30 @@ namespace Split_NSF
                             // then skips saving and filing this document. The ExcludeFromView
                             // marks use the same sent and draft rules as ReturnDatabase: "S" for
                             // sent, "D" for draft.
-                            string postedDate = ((object[])objTempPickcopyadd.GetItemValue("PostedDate"))[0].ToString();
-                            string deliveryDate = ((object[])objTempPickcopyadd.GetItemValue("DeliveredDate"))[0].ToString();
-                            string messageType = ((object[])objTempPickcopyadd.GetItemValue("$MessageType"))[0].ToString();
-                            string isMsgStataionary = ((object[])objTempPickcopyadd.GetItemValue("ISMAILSTATIONERY"))[0].ToString();
-                            string form = ((object[])objTempPickcopyadd.GetItemValue("Form"))[0].ToString();
+                            string postedDate = ((object[])objDstDoc.GetItemValue("PostedDate"))[0].ToString();
+                            string deliveryDate = ((object[])objDstDoc.GetItemValue("DeliveredDate"))[0].ToString();
+                            string messageType = ((object[])objDstDoc.GetItemValue("$MessageType"))[0].ToString();
+                            string isMsgStataionary = ((object[])objDstDoc.GetItemValue("ISMAILSTATIONERY"))[0].ToString();
+                            string form = ((object[])objDstDoc.GetItemValue("Form"))[0].ToString();
 
                             if ((postedDate != "") && (deliveryDate == ""))
                             {
-                                objTempPickcopyadd.ReplaceItemValue("ExcludeFromView", "S");
+                                objDstDoc.ReplaceItemValue("ExcludeFromView", "S");
                             }
                             else if ((postedDate == "") && (messageType == "") && (isMsgStataionary != "1") && (form != "Group") && (form != "Person"))
                             {
-                                objTempPickcopyadd.ReplaceItemValue("ExcludeFromView", "D");
+                                objDstDoc.ReplaceItemValue("ExcludeFromView", "D");
                             }                            
                                  
                         }
-                        objTempPickcopyadd.Save(true, false, true);
+                        objDstDoc.Save(true, false, true);
                         try
                         {
                             try
                             {
                                 // m_addedmail is raised even when PutInFolder fails, so the demo
                                 // cap counts attempted items, not filed ones.
-                                objTempPickcopyadd.PutInFolder(objprop.t_PutInFolder, true);
+                                objDstDoc.PutInFolder(objprop.t_PutInFolder, true);
                                 Interlocked.Increment(ref m_addedmail);
                             }
                             catch (Exception exc)
@@ -1240,8 +1236,8 @@ namespace Split_NSF
                             // folder.
                             if (objprop.t_PutInFolder == "($Trash)")
                             {
-                                objTempPickcopyadd.Save(true, false, false);
-                                objTempPickcopyadd.Remove(true);
+                                objDstDoc.Save(true, false, false);
+                                objDstDoc.Remove(true);
                             }
 
                         }
@@ -1284,8 +1280,7 @@ namespace Split_NSF
                 m_UserSelectedDate = p_selectedDate;
                 m_DestinationPath = f_destNSFPath;
 
-                string e = "";
-                e = p_selectedDate.Date.ToString("dd-MM-yyyy");
+                string strDate = p_selectedDate.Date.ToString("dd-MM-yyyy");
 
                 if (m_objregDom != null)
                 {
@@ -1301,14 +1296,14 @@ namespace Split_NSF
                     {
                         strtemplatename = "DefaultMailTemplate";
                     }
-                    m_strDstNSFBeforPath = m_objregDom.createEmptyNSFfile("Before_" + e.ToString(), f_destNSFPath, strtemplatename);
+                    m_strDstNSFBeforPath = m_objregDom.createEmptyNSFfile("Before_" + strDate, f_destNSFPath, strtemplatename);
                     
                     m_objNotesDBDstBeforDt = m_objregDom.initializeDB(m_strDstNSFBeforPath);
                     Message.objLogFile.Debug("\n\n" + m_strDstNSFBeforPath + "  File created..... \n\n");
 
                     Message.objLogFile.Debug(" File creating.........");
                     
-                    m_strDstNSFAfterPath = m_objregDom.createEmptyNSFfile("After_" + e.ToString(), f_destNSFPath, strtemplatename);
+                    m_strDstNSFAfterPath = m_objregDom.createEmptyNSFfile("After_" + strDate, f_destNSFPath, strtemplatename);
                     m_objNotesDBDstAfterDt = m_objregDom.initializeDB(m_strDstNSFAfterPath);
                     Message.objLogFile.Debug("\n\n" + m_strDstNSFAfterPath + "  File created..... \n\n");
 
@@ -1354,7 +1349,7 @@ namespace Split_NSF
         /// Passes m_objCompareTable, not the table WriteMailInFile fills, together with the report
         /// path under the destination folder.
         /// </summary>
-        private void SplitBySize_hideProgressBarEvent()
+        private void SplitByDate_hideProgressBarEvent()
         {
             try
             {
@@ -1363,7 +1358,7 @@ namespace Split_NSF
             }
             catch (Exception exc)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByDate    ->  SplitBySize_hideProgressBarEvent    ->  " + exc.StackTrace + System.Environment.NewLine + exc.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByDate    ->  SplitByDate_hideProgressBarEvent    ->  " + exc.StackTrace + System.Environment.NewLine + exc.Message);
             }
         }
 
