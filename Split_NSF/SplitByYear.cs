@@ -32,8 +32,8 @@ namespace Split_NSF
         private SplitStatus SplitStatusControl;
         private int m_percent;
         private int m_ifileMailCnt;
-        private int m_MinDate;
-        private int m_MaxDate;
+        private int m_MinYear;
+        private int m_MaxYear;
         private string m_folderName = "";
         private static int m_Counter = 0;
         private int m_FolderCounter = 0;
@@ -89,7 +89,7 @@ namespace Split_NSF
         /// The year bounds are parsed as whole years. Nothing is copied when the source is null or
         /// the folder list is empty, but the cleanup in finally still runs.
         /// </summary>
-        internal void SplitbyYear(NotesDatabase p_objNotesDBSrc, string f_destNSFPath, string f_SrcNSFPath, string p_MinDate, string p_MaxDate, ArrayList FolderList, RegisterDomino objregDom)
+        internal void SplitbyYear(NotesDatabase p_objNotesDBSrc, string f_destNSFPath, string f_SrcNSFPath, string p_MinYear, string p_MaxYear, ArrayList FolderList, RegisterDomino objregDom)
         {
             try
             {
@@ -98,8 +98,8 @@ namespace Split_NSF
                 m_destNsfPath = f_destNSFPath;
                 m_DestinationPath = f_destNSFPath;
                 m_objNotesDBsrc = p_objNotesDBSrc;
-                m_MaxDate = Convert.ToInt32(p_MaxDate);
-                m_MinDate = Convert.ToInt32(p_MinDate);
+                m_MaxYear = Convert.ToInt32(p_MaxYear);
+                m_MinYear = Convert.ToInt32(p_MinYear);
                 Message.objLogFile.Debug("splitByYear");
                 if(p_objNotesDBSrc!=null)
                 {
@@ -341,8 +341,7 @@ namespace Split_NSF
                                             }
                                         }
 
-                                        NotesDocument objNotesDoc1;
-                                        objNotesDoc1 = objNotesDoc;
+                                        NotesDocument objNotesDoc1 = objNotesDoc;
                                         ThreadParam objThread = new ThreadParam();
                                         objThread.t_NoteID = objNotesDoc.NoteID;
                                         objThread.t_Cnt = i;
@@ -800,7 +799,7 @@ namespace Split_NSF
             NotesDatabase objNotesDBdst = null;
             try
             {
-                ThreadParam iThread = (ThreadParam)objThread;
+                ThreadParam objTParam = (ThreadParam)objThread;
                 // All copy work runs under one lock, so the dictionaries, the report row and the
                 // destination databases are touched by only one pool thread at a time. The
                 // four-way throttle controls queueing, not parallel Notes calls.
@@ -812,11 +811,11 @@ namespace Split_NSF
                     objNotesDBdst = ReturnDatabase(objThread, ref iCount, ref f_dt);
                     if (objNotesDBdst != null)
                     {
-                        if (iThread.t_CurrentDoc != null)
+                        if (objTParam.t_CurrentDoc != null)
                         {
                             if (objNotesDBdst != null)
                             {
-                                lock (iThread.t_CurrentDoc)
+                                lock (objTParam.t_CurrentDoc)
                                 {
                                     try
                                     {
@@ -830,7 +829,7 @@ namespace Split_NSF
                                                 // skip the size arithmetic on every document.
                                                 if (fi.Length > 52613349376)
                                                 {
-                                                    long ifileSize = fi.Length + iThread.t_CurrentDoc.Size;
+                                                    long ifileSize = fi.Length + objTParam.t_CurrentDoc.Size;
                                                     // A new file is started when the current size plus
                                                     // this document would reach 50 GiB (53687091200
                                                     // bytes). Example: a 49.9 GiB file and a 200 MiB
@@ -886,22 +885,22 @@ namespace Split_NSF
                                     // Sent, drafts, contacts and meetings are copied directly.
                                     // Meetings are rebuilt in a new document with the same
                                     // universal ID, so calendar links to the original are kept.
-                                    if (iThread.t_PutInFolder == "($Sent)" || iThread.t_PutInFolder == "($People)" || iThread.t_PutInFolder == "My Contacts" || iThread.t_PutInFolder == "Sent Mail" || iThread.t_PutInFolder == "($Drafts)" || (iThread.t_PutInFolder == "($Meetings)") || iThread.t_PutInFolder == "My Contacts")
+                                    if (objTParam.t_PutInFolder == "($Sent)" || objTParam.t_PutInFolder == "($People)" || objTParam.t_PutInFolder == "My Contacts" || objTParam.t_PutInFolder == "Sent Mail" || objTParam.t_PutInFolder == "($Drafts)" || (objTParam.t_PutInFolder == "($Meetings)") || objTParam.t_PutInFolder == "My Contacts")
                                     {
                                         try
                                         {
-                                            if (iThread.t_PutInFolder == "($Meetings)")
+                                            if (objTParam.t_PutInFolder == "($Meetings)")
                                             {
                                                 m_objDstDoc = objNotesDBdst.CreateDocument();
-                                                m_objDstDoc.UniversalID = ((NotesDocument)iThread.t_CurrentDoc).UniversalID;
-                                                assignallproperties(ref m_objDstDoc, ((NotesDocument)iThread.t_CurrentDoc));
+                                                m_objDstDoc.UniversalID = objTParam.t_CurrentDoc.UniversalID;
+                                                assignallproperties(ref m_objDstDoc, objTParam.t_CurrentDoc);
                                                 // Copied last, so the source's items replace the ones
                                                 // just appended instead of standing beside them.
-                                                iThread.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
+                                                objTParam.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
                                             }
                                             else
                                             {
-                                                m_objDstDoc = (iThread.t_CurrentDoc as NotesDocument).CopyToDatabase(objNotesDBdst);
+                                                m_objDstDoc = objTParam.t_CurrentDoc.CopyToDatabase(objNotesDBdst);
                                             }
                                         }
                                         catch (Exception)
@@ -910,7 +909,7 @@ namespace Split_NSF
                                             // copied into a new document instead, so the mail is
                                             // still kept.
                                             m_objDstDoc = objNotesDBdst.CreateDocument();
-                                            iThread.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
+                                            objTParam.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
 
                                         }
                                     }
@@ -918,20 +917,20 @@ namespace Split_NSF
                                     {
                                         if (objNotesDBdst != null)
                                         {
-                                            if ((iThread.t_PutInFolder == "($ToDo)"))
+                                            if ((objTParam.t_PutInFolder == "($ToDo)"))
                                             {
-                                                m_objDstDoc = iThread.t_CurrentDoc.CopyToDatabase(objNotesDBdst);
+                                                m_objDstDoc = objTParam.t_CurrentDoc.CopyToDatabase(objNotesDBdst);
                                             }
                                             else
                                             {
                                                 try
                                                 {
-                                                    m_objDstDoc = iThread.t_CurrentDoc.CopyToDatabase(objNotesDBdst);
+                                                    m_objDstDoc = objTParam.t_CurrentDoc.CopyToDatabase(objNotesDBdst);
                                                 }
                                                 catch (Exception)
                                                 {
                                                     m_objDstDoc = objNotesDBdst.CreateDocument();
-                                                    iThread.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
+                                                    objTParam.t_CurrentDoc.CopyAllItems(m_objDstDoc, true);
                                                 }
                                             }
                                         }
@@ -978,7 +977,7 @@ namespace Split_NSF
                                         {                                            
                                             try
                                             {
-                                                m_objDstDoc.PutInFolder(iThread.t_PutInFolder, true);
+                                                m_objDstDoc.PutInFolder(objTParam.t_PutInFolder, true);
                                                 // The added-mail count goes up even when filing
                                                 // fails, because the document is already saved in
                                                 // the destination.
@@ -991,7 +990,7 @@ namespace Split_NSF
                                             // Trash items are saved and then soft-removed, so in
                                             // the destination they land in soft deletions, like in
                                             // the source.
-                                            if ((iThread.t_PutInFolder == "($Trash)"))
+                                            if ((objTParam.t_PutInFolder == "($Trash)"))
                                             {
                                                 m_objDstDoc.Save(true, false, false);
                                                 m_objDstDoc.Remove(true);
@@ -1049,9 +1048,9 @@ namespace Split_NSF
         /// </summary>
         public NotesDatabase ReturnDatabase(object objThread, ref int p_iMailCnt, ref string f_date)
         {
-            ThreadParam iThread = (ThreadParam)objThread;
-            string strtPutFolder = iThread.t_PutInFolder;
-            NotesDocument notesCurrentDoc = iThread.t_CurrentDoc;
+            ThreadParam objTParam = (ThreadParam)objThread;
+            string strtPutFolder = objTParam.t_PutInFolder;
+            NotesDocument notesCurrentDoc = objTParam.t_CurrentDoc;
             NotesDatabase notesDBdst = null;
             DateTime date = new DateTime();
             DateTime ldate = new DateTime();
@@ -1257,7 +1256,7 @@ namespace Split_NSF
                     // Both range ends are inclusive. A date that could not be read keeps
                     // DateTime's default, year 1, which falls outside any normal range and is
                     // skipped.
-                    if (year <= m_MaxDate && year >= m_MinDate)
+                    if (year <= m_MaxYear && year >= m_MinYear)
                     {
                         // One database per year is created lazily, on the first document of that
                         // year. Later documents reuse the cached database object.
