@@ -99,7 +99,7 @@ namespace Split_NSF
 
             percentEvent += new PercentIncrement(updateProgressBarValue);
             labelEvent += new LabelUpdate(updateLabels);
-            hideProgressBarEvent += new OnHideProgressBar(this.SplitBySize_hideProgressBarEvent);
+            hideProgressBarEvent += new OnHideProgressBar(this.SplitByFolder_hideProgressBarEvent);
             itemCntByDateEvent += new UpdateItemCountByDate(this.incrementItemCountByDate);
             this.eUpdateItemCount += new UpdateItemCount(this.SplitByFolder_eUpdateItemCount);
         }
@@ -234,7 +234,7 @@ namespace Split_NSF
                     // Starts unsignalled. Each finished copy job sets it, which wakes any throttle
                     // loop waiting for m_Counter to drop.
                     m_resetEvent = new ManualResetEvent(false);
-                    double aNumber = 0;
+                    double totalprog = 0;
                     int AddedMail = 0;
 
                     // Each folder is handled in its own try block, so a failure in one folder is
@@ -255,10 +255,10 @@ namespace Split_NSF
                             // folder brings the bar to 99.
                             double percent = (99.0 / p_ArrFolList.Count);
 
-                            aNumber = aNumber + percent;
+                            totalprog = totalprog + percent;
                             // The running total is truncated, so small steps only move the bar
                             // once they add up to a whole percent.
-                            m_percent = Convert.ToInt32(Math.Truncate(aNumber));
+                            m_percent = Convert.ToInt32(Math.Truncate(totalprog));
                             updateProgressBarValue();
                             int iTotMailCnt = 0;
 
@@ -1107,7 +1107,7 @@ namespace Split_NSF
         /// Hands the comparison table and the CSV path to the status control. The path is built by
         /// appending directly to m_destFolderPath, with no separator added.
         /// </summary>
-        private void SplitBySize_hideProgressBarEvent()
+        private void SplitByFolder_hideProgressBarEvent()
         {
             try
             {
@@ -1115,7 +1115,7 @@ namespace Split_NSF
             }
             catch (Exception e)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitBySize    ->  SplitBySize_hideProgressBarEvent    ->  " + e.StackTrace + Environment.NewLine + e.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "SplitByFolder    ->  SplitByFolder_hideProgressBarEvent    ->  " + e.StackTrace + Environment.NewLine + e.Message);
             }
         }
 
