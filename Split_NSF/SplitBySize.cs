@@ -222,8 +222,8 @@ namespace Split_NSF
         public void WriteMailInDstFile(NotesDatabase p_objNotesDBsrc, NotesDatabase p_objNotesDBDst, long p_lSizeToSplit, ArrayList p_ArrFolList, string p_srcNSFPath, string p_strDstNSFPath, RegisterDomino objregDom)
         {
             Message.objLogFile.Debug("\n\n total folders= " + p_ArrFolList.Count + "\n\n");
-            NotesView NotesView = null;
-            NotesDocument m_objNotesDocSrc = null;
+            NotesView objNotesView = null;
+            NotesDocument objNotesDocSrc = null;
             long fileLength = 0;
             int docSize = 0;
             int f_ifolcnt = 0;
@@ -294,7 +294,7 @@ namespace Split_NSF
                                 // filing them.
                                 if (objFolder == "($Trash)")
                                 {
-                                    NotesView = this.m_objNotesDBsrc.GetView("$SoftDeletions");
+                                    objNotesView = this.m_objNotesDBsrc.GetView("$SoftDeletions");
                                 }
                                 else
                                 {
@@ -317,7 +317,7 @@ namespace Split_NSF
                                         System.Windows.Forms.Application.DoEvents();
                                     }
                                     // This is what the worker stored; null if GetView threw.
-                                    NotesView = m_objNotesVwSrc;
+                                    objNotesView = m_objNotesVwSrc;
                                 }
                             }
                             catch (Exception Ex)
@@ -326,7 +326,7 @@ namespace Split_NSF
                                 Message.objLogFile.Error(Ex.StackTrace);
                             }
 
-                            if (NotesView != null)
+                            if (objNotesView != null)
                             {
                                 int iCount = 0;
 
@@ -336,7 +336,7 @@ namespace Split_NSF
                                     // The row's "Total Mails" value is the view's entry count. If
                                     // reading the count fails, the folder is treated as empty, and
                                     // no document is copied from it.
-                                    iCount = NotesView.AllEntries.Count;
+                                    iCount = objNotesView.AllEntries.Count;
                                 }
                                 catch (Exception ex)
                                 {
@@ -348,9 +348,9 @@ namespace Split_NSF
                                 AddDataRow(ref objRow, "Total Mails", iCount.ToString());
 
                                 if (iCount > 0)
-                                    m_objNotesDocSrc = NotesView.GetFirstDocument();
+                                    objNotesDocSrc = objNotesView.GetFirstDocument();
 
-                                NotesDocument m_objNotesDocDst = null;
+                                NotesDocument objNotesDocDst = null;
 
                                 while (cnt < iCount)
                                 {
@@ -365,7 +365,7 @@ namespace Split_NSF
                                         objfileinfo = new FileInfo(p_strDstNSFPath);
                                         objfileinfo.Refresh();
                                         fileLength = objfileinfo.Length;
-                                        docSize = m_objNotesDocSrc.Size;
+                                        docSize = objNotesDocSrc.Size;
                                         fileLength += docSize;
                                         // The chosen size is in megabytes. It is recomputed here
                                         // in bytes, so 100 becomes 104857600.
@@ -424,10 +424,10 @@ namespace Split_NSF
                                                         if ((fileLength >= (p_lSizeToSplit - (2 * 1024 * 1024))))
                                                         {
                                                             Message.objLogFile.Debug("\n\nFile size is gretter");
-                                                            long l1 = objfileinfo.Length + m_objNotesDocSrc.Size;
-                                                            long l2 = m_lSizeToSplit - (2 * 1024 * 1024);
+                                                            long newLength = objfileinfo.Length + objNotesDocSrc.Size;
+                                                            long sizeLimit = m_lSizeToSplit - (2 * 1024 * 1024);
 
-                                                            if (l1 >= l2)
+                                                            if (newLength >= sizeLimit)
                                                             {
                                                                 // Before starting a new file, this loop waits until
                                                                 // no more than the current document is outstanding.
@@ -456,7 +456,7 @@ namespace Split_NSF
                                                                 {
                                                                     Message.objLogFile.Debug("Mails Added in " + Path.GetFileNameWithoutExtension(p_strDstNSFPath) + " file= " + f_ifileCnt);
 
-                                                                    string pstfolderpath = Path.GetDirectoryName(p_strDstNSFPath);
+                                                                    string nsfFolderPath = Path.GetDirectoryName(p_strDstNSFPath);
                                                                     bool isPrivateAddressBook = p_objNotesDBsrc.IsPrivateAddressBook;
                                                                     string DesignTemplate = "";
                                                                     if (isPrivateAddressBook)
@@ -475,7 +475,7 @@ namespace Split_NSF
                                                                     // From here p_strDstNSFPath names the new file. The
                                                                     // size checks, report columns and progress labels
                                                                     // for all later documents refer to it.
-                                                                    p_strDstNSFPath = objregDom.createEmptyNSFfile(Path.GetFileNameWithoutExtension(p_srcNSFPath), pstfolderpath, DesignTemplate);
+                                                                    p_strDstNSFPath = objregDom.createEmptyNSFfile(Path.GetFileNameWithoutExtension(p_srcNSFPath), nsfFolderPath, DesignTemplate);
 
                                                                     Message.objLogFile.Debug("\n\n *************  " + p_strDstNSFPath + " Created   **********************\n\n");
 
@@ -512,24 +512,24 @@ namespace Split_NSF
                                                 Message.objLogFile.Debug("WriteMailToDest()-> Inside While " + ex.StackTrace);
                                             }
                                         }
-                                        m_objNotesDocDst = m_objNotesDocSrc;
+                                        objNotesDocDst = objNotesDocSrc;
                                        
-                                        ThreadParam t1 = new ThreadParam();
+                                        ThreadParam objTParam = new ThreadParam();
                                         // Each queued work item carries the source document
                                         // itself. The loop then moves to the next document while
                                         // the work item is still copying this one.
-                                        t1.t_NoteID = m_objNotesDocSrc.NoteID;
-                                        t1.t_Cnt = cnt;
-                                        t1.t_CurrentDoc = m_objNotesDocDst;
+                                        objTParam.t_NoteID = objNotesDocSrc.NoteID;
+                                        objTParam.t_Cnt = cnt;
+                                        objTParam.t_CurrentDoc = objNotesDocDst;
                                         // The destination folder name is settled once, on the
                                         // first document of a folder. Every later document of the
                                         // same folder reuses folderpath.
                                         if (cnt == 0)
                                         {
-                                            t1.t_PutInFolder = objFolder;
-                                            objregDom.InitFolderProperties(ref t1, ref folderpath);
-                                            string SortedFolder = folderpath;
-                                            int i1 = 1;
+                                            objTParam.t_PutInFolder = objFolder;
+                                            objregDom.InitFolderProperties(ref objTParam, ref folderpath);
+                                            string tempFolName = folderpath;
+                                            int folderNumber = 1;
                                             try
                                             {
                                                 while (true)
@@ -547,22 +547,22 @@ namespace Split_NSF
                                                     // example, a second source folder mapping to "Sent"
                                                     // becomes "Sent(1)", or "Sent(2)" if that is also
                                                     // taken.
-                                                    if (SortedFolder == "Sent")
+                                                    if (tempFolName == "Sent")
                                                     {
-                                                        SortedFolder = "Sent(1)";
-                                                        i1++;
+                                                        tempFolName = "Sent(1)";
+                                                        folderNumber++;
                                                     }
-                                                    if (SortedFolder == "Drafts")
+                                                    if (tempFolName == "Drafts")
                                                     {
-                                                        SortedFolder = "Drafts(1)";
-                                                        i1++;
+                                                        tempFolName = "Drafts(1)";
+                                                        folderNumber++;
                                                     }
-                                                    if (SortedFolder == "Calendar")
+                                                    if (tempFolName == "Calendar")
                                                     {
-                                                        SortedFolder = "Calendar(1)";
-                                                        i1++;
+                                                        tempFolName = "Calendar(1)";
+                                                        folderNumber++;
                                                     }
-                                                    if (arrMailExist.Contains(SortedFolder))
+                                                    if (arrMailExist.Contains(tempFolName))
                                                     {
                                                         try
                                                         {
@@ -572,23 +572,23 @@ namespace Split_NSF
                                                             // catch then keeps the full name, so "Projects"
                                                             // becomes "Projects(1)", and a later clash gives
                                                             // "Projects(2)".
-                                                            SortedFolder = SortedFolder.Substring(0, SortedFolder.LastIndexOf('('));
+                                                            tempFolName = tempFolName.Substring(0, tempFolName.LastIndexOf('('));
                                                         }
                                                         catch (Exception ex)
                                                         {
                                                         }
-                                                        SortedFolder = SortedFolder + "(" + i1 + ")";
-                                                        i1++;
+                                                        tempFolName = tempFolName + "(" + folderNumber + ")";
+                                                        folderNumber++;
                                                         continue;
                                                     }
                                                     else
                                                     {
-                                                        arrMailExist.Add(SortedFolder);
+                                                        arrMailExist.Add(tempFolName);
                                                         break;
                                                     }
                                                 }
                                                 
-                                                folderpath = SortedFolder;
+                                                folderpath = tempFolName;
                                                
                                             }
                                             catch (Exception ex)
@@ -602,13 +602,13 @@ namespace Split_NSF
                                                 AddDataRow(ref objRow, "Folder Path", "\\\\" + retFolName(folderpath));
                                             }
                                         }
-                                        t1.t_PutInFolder = folderpath;
-                                        System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(AddMailToDest), t1);
+                                        objTParam.t_PutInFolder = folderpath;
+                                        System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(AddMailToDest), objTParam);
                                         // The next document is fetched from the view relative to
                                         // the one just queued. The source document must therefore
                                         // still be valid here, even though a worker may be using
                                         // it.
-                                        m_objNotesDocSrc = NotesView.GetNextDocument(m_objNotesDocDst);
+                                        objNotesDocSrc = objNotesView.GetNextDocument(objNotesDocDst);
 
                                         cnt++;
 
@@ -630,28 +630,28 @@ namespace Split_NSF
                                                 m_resetEvent.WaitOne();
                                             }
 
-                                            if (t1.t_CurrentDoc != null)
+                                            if (objTParam.t_CurrentDoc != null)
                                             {
-                                                Marshal.ReleaseComObject(t1.t_CurrentDoc);
-                                                t1.t_CurrentDoc = null;
+                                                Marshal.ReleaseComObject(objTParam.t_CurrentDoc);
+                                                objTParam.t_CurrentDoc = null;
                                             }
 
-                                            if (m_objNotesDocDst != null)
+                                            if (objNotesDocDst != null)
                                             {
-                                                Marshal.ReleaseComObject(m_objNotesDocDst);
-                                                m_objNotesDocDst = null;
+                                                Marshal.ReleaseComObject(objNotesDocDst);
+                                                objNotesDocDst = null;
                                             }
 
-                                            if (m_objNotesDocSrc != null)
+                                            if (objNotesDocSrc != null)
                                             {
-                                                Marshal.ReleaseComObject(m_objNotesDocSrc);
-                                                m_objNotesDocSrc = null;
+                                                Marshal.ReleaseComObject(objNotesDocSrc);
+                                                objNotesDocSrc = null;
                                             }
 
-                                            if (NotesView != null)
+                                            if (objNotesView != null)
                                             {
-                                                Marshal.ReleaseComObject(NotesView);
-                                                NotesView = null;
+                                                Marshal.ReleaseComObject(objNotesView);
+                                                objNotesView = null;
                                             }
                                             GC.Collect();
                                         }
@@ -763,13 +763,13 @@ namespace Split_NSF
                 objTableResult.Columns.Add("Difference");
                 // Call The Function Of CSV COmpare and Create Report
             
-                string pstfolderpath = Path.GetDirectoryName(p_strDstNSFPath);
+                string strCSVPath = Path.GetDirectoryName(p_strDstNSFPath);
                 // The report is written next to the last destination file created, as
                 // CompareNSF.csv. It is written in finally, so a report is produced even when the
                 // copy loop failed.
-                pstfolderpath = pstfolderpath + "\\" + "CompareNSF.csv";
+                strCSVPath = strCSVPath + "\\" + "CompareNSF.csv";
                 CSVReport objCsvReport = new CSVReport();
-                objCsvReport.CreateCSVfile(objTableResult, pstfolderpath, "BySize");
+                objCsvReport.CreateCSVfile(objTableResult, strCSVPath, "BySize");
 
             }
         }
@@ -955,22 +955,22 @@ namespace Split_NSF
         {
 
             NotesDocument m_objMigDoc = null;
-            ThreadParam o1 = (ThreadParam)objThread;
+            ThreadParam objTParam = (ThreadParam)objThread;
             try
             {
                 flg++;
                 //Write to destination file
                 if (m_objNotesDBDst != null)
                 {
-                    if (o1.t_CurrentDoc != null)
+                    if (objTParam.t_CurrentDoc != null)
                     {
                         // Sent, Drafts, Meetings and My Contacts documents are copied without the
                         // ExcludeFromView marking applied to the other folders below.
-                        if (o1.t_PutInFolder == retFolName("Sent Mail") || o1.t_PutInFolder == "($Sent)" || o1.t_PutInFolder == "($Drafts)" || o1.t_PutInFolder == "($Meetings)" || o1.t_PutInFolder == "My Contacts")
+                        if (objTParam.t_PutInFolder == retFolName("Sent Mail") || objTParam.t_PutInFolder == "($Sent)" || objTParam.t_PutInFolder == "($Drafts)" || objTParam.t_PutInFolder == "($Meetings)" || objTParam.t_PutInFolder == "My Contacts")
                         {
                             try
                             {
-                                if (o1.t_PutInFolder == "($Meetings)")
+                                if (objTParam.t_PutInFolder == "($Meetings)")
                                 {
                                     try
                                     {
@@ -979,20 +979,20 @@ namespace Split_NSF
                                         // file. If that fails, a plain database copy is used
                                         // instead.
                                         m_objMigDoc = m_objNotesDBDst.CreateDocument();
-                                        m_objMigDoc.UniversalID = o1.t_CurrentDoc.UniversalID;
-                                        this.assignallproperties(ref m_objMigDoc, o1.t_CurrentDoc);
+                                        m_objMigDoc.UniversalID = objTParam.t_CurrentDoc.UniversalID;
+                                        this.assignallproperties(ref m_objMigDoc, objTParam.t_CurrentDoc);
                                         // Copied last, so the source's items replace the ones just
                                         // appended instead of standing beside them.
-                                        o1.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
+                                        objTParam.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
                                     }
                                     catch (Exception ex)
                                     {
-                                        m_objMigDoc = o1.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
+                                        m_objMigDoc = objTParam.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
                                     }
                                 }
                                 else
                                 {
-                                    m_objMigDoc = o1.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
+                                    m_objMigDoc = objTParam.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
                                 }
 
                             }
@@ -1001,7 +1001,7 @@ namespace Split_NSF
                                 // If CopyToDatabase throws, a fresh document receives all of the
                                 // source items, so the document is still written.
                                 m_objMigDoc = m_objNotesDBDst.CreateDocument();
-                                o1.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
+                                objTParam.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
                             }
 
                         }
@@ -1009,16 +1009,16 @@ namespace Split_NSF
                         {
                             if (m_objNotesDBDst != null)
                             {
-                                if (o1.t_PutInFolder == "($ToDo)")
+                                if (objTParam.t_PutInFolder == "($ToDo)")
                                 {
                                     try
                                     {
-                                        m_objMigDoc = o1.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
+                                        m_objMigDoc = objTParam.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
                                     }
                                     catch (Exception ex)
                                     {
                                         m_objMigDoc = m_objNotesDBDst.CreateDocument();
-                                        o1.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
+                                        objTParam.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
                                     }
                                 }
 
@@ -1026,12 +1026,12 @@ namespace Split_NSF
                                 {
                                     try
                                     {
-                                        m_objMigDoc = o1.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
+                                        m_objMigDoc = objTParam.t_CurrentDoc.CopyToDatabase(m_objNotesDBDst);
                                     }
                                     catch (Exception ex)
                                     {
                                         m_objMigDoc = m_objNotesDBDst.CreateDocument();
-                                        o1.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
+                                        objTParam.t_CurrentDoc.CopyAllItems(m_objMigDoc, true);
                                     }
                                 }
 
@@ -1072,7 +1072,7 @@ namespace Split_NSF
                                 // Folder names repeat within a run, so an "already exists" error
                                 // is expected here and is not logged. Any other filing error is
                                 // logged.
-                                m_objMigDoc.PutInFolder(o1.t_PutInFolder, true);
+                                m_objMigDoc.PutInFolder(objTParam.t_PutInFolder, true);
                             }
                             catch (Exception ex)
                             {
@@ -1089,7 +1089,7 @@ namespace Split_NSF
 
                         // Copies from Trash are saved and filed, then removed, which mirrors their
                         // deleted state in the source.
-                        if (o1.t_PutInFolder == "($Trash)")
+                        if (objTParam.t_PutInFolder == "($Trash)")
                         {
                             m_iflMails++;
                             m_objMigDoc.Save(true, false, true);
