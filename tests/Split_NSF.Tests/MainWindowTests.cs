@@ -10,9 +10,10 @@ using Xunit;
 namespace Split_NSF.Tests
 {
     /// <summary>
-    /// One test a job, each run through the main window the way a user runs it.
+    /// The start, step 1, the four splits, the status and the demo limit, each run through the
+    /// main window the way a user runs it.
     /// </summary>
-    public class JobTests
+    public class MainWindowTests
     {
         private const string Completed = "The splitting process is completed.";
 
