@@ -19,11 +19,11 @@ namespace Split_NSF
         {
             try
             {
-                int intSourceSum = 0;
-                int intDestinationSum = 0;
+                int intFileSum = 0;
+                int intDifference = 0;
                 for (int intRowCount = 0; intRowCount < m_objCompareTable.Rows.Count; intRowCount++)
                 {
-                    intSourceSum = 0;
+                    intFileSum = 0;
                     // Columns 0 to 2 are labels and the source count, and the last two are filled
                     // below, so only the middle columns are summed.
                     for (int intColumnCount = 3; intColumnCount < m_objCompareTable.Columns.Count - 2; intColumnCount++)
@@ -39,21 +39,21 @@ namespace Split_NSF
                                 m_objCompareTable.Rows[intRowCount][intColumnCount] = "0";
                                 Value = "0";
                             }
-                            intSourceSum = intSourceSum + Convert.ToInt32(Value);
+                            intFileSum = intFileSum + Convert.ToInt32(Value);
                         }
                         catch (Exception excep)
                         {
 
                         }
                     }
-                    m_objCompareTable.Rows[intRowCount][m_objCompareTable.Columns.Count - 2] = intSourceSum;
+                    m_objCompareTable.Rows[intRowCount][m_objCompareTable.Columns.Count - 2] = intFileSum;
                     string strSourceCount = m_objCompareTable.Rows[intRowCount][2].ToString();
                     // Column 2 holds the source count, so the last column is what is left unmoved,
                     // e.g. 100 source and 60 summed gives 40.
-                    intDestinationSum = Convert.ToInt32(strSourceCount) - intSourceSum;
+                    intDifference = Convert.ToInt32(strSourceCount) - intFileSum;
 
-                    m_objCompareTable.Rows[intRowCount][m_objCompareTable.Columns.Count - 1] = intDestinationSum;
-                    intDestinationSum = 0;
+                    m_objCompareTable.Rows[intRowCount][m_objCompareTable.Columns.Count - 1] = intDifference;
+                    intDifference = 0;
                 }
             }
             catch (Exception exp)
@@ -93,7 +93,7 @@ namespace Split_NSF
             }
             catch (Exception exp)
             {
-                Message.objLogFile.Error(DateTime.Now.ToString() + "   " + "CSVReport    ->  sumDiff ->  " + exp.StackTrace + Environment.NewLine + exp.Message);
+                Message.objLogFile.Error(DateTime.Now.ToString() + "   " + "CSVReport    ->  ColumnWiseTotal ->  " + exp.StackTrace + Environment.NewLine + exp.Message);
             }
             finally
             {
