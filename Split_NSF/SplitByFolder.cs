@@ -240,15 +240,15 @@ namespace Split_NSF
                     // Each folder is handled in its own try block, so a failure in one folder is
                     // logged and the loop moves on to the next. The row is still added after the
                     // catch.
-                    foreach (string k in p_ArrFolList)
+                    foreach (string strFolder in p_ArrFolList)
                     {
                         try
                         {
                             updateLabels();
                             dRow = objTable.NewRow();
-                            dRow["Source Folder Name"] = Path.GetFileNameWithoutExtension(p_srcNSFPath) + "\\" + retFolName(k);
+                            dRow["Source Folder Name"] = Path.GetFileNameWithoutExtension(p_srcNSFPath) + "\\" + retFolName(strFolder);
                             m_iFoldCnt++;
-                            m_folderName = k;
+                            m_folderName = strFolder;
                             iAddedMails = 0;
                             AddedMail = 0;
                             // Each folder adds 99/count percent to the running total, so the last
@@ -264,12 +264,12 @@ namespace Split_NSF
 
                             if (p_objNotesDBsrc != null)
                             {
-                                Message.objLogFile.Debug("Getting view of " + k);
+                                Message.objLogFile.Debug("Getting view of " + strFolder);
                                 try
                                 {
                                     // Trash is read from the $SoftDeletions view instead of the
                                     // folder name.
-                                    if (k == "($Trash)")
+                                    if (strFolder == "($Trash)")
                                     {
                                         objNotesView = m_objNotesDBsrc.GetView("$SoftDeletions");
                                     }
@@ -317,7 +317,7 @@ namespace Split_NSF
                                         iTotMailCnt = 0;
                                     }
 
-                                    Message.objLogFile.Debug("Mails in  " + k + " = " + iTotMailCnt);                                   
+                                    Message.objLogFile.Debug("Mails in  " + strFolder + " = " + iTotMailCnt);                                   
                                     dRow["Total Mails"] = iTotMailCnt;
                                     if (iTotMailCnt > 0)
                                     {
@@ -330,9 +330,9 @@ namespace Split_NSF
                                         // and ")". For example, "($Sent)" gives Sent.nsf and
                                         // "(Rules)" gives Rules.nsf. "My Contacts" keeps its full
                                         // name.
-                                        if (IsSysFolder(k))
+                                        if (IsSysFolder(strFolder))
                                         {
-                                            dstNSFfileName = k;
+                                            dstNSFfileName = strFolder;
                                             if (dstNSFfileName != "My Contacts")
                                             {
                                                 dstNSFfileName = dstNSFfileName.Trim('(', '$', ')');
@@ -347,7 +347,7 @@ namespace Split_NSF
                                             // destination, and the last segment gives the file
                                             // name C.nsf. Middle segments are not used in the
                                             // path.
-                                            string[] dirs = k.Split(new char[] { '\\' });
+                                            string[] dirs = strFolder.Split(new char[] { '\\' });
                                             dstNSFPath = dstNSFPath + @"\" + dirs[0];
                                             if (!Directory.Exists(dstNSFPath))
                                             {
@@ -360,9 +360,9 @@ namespace Split_NSF
                                         // template. Anything else uses the default mail template,
                                         // so the new file has the views and forms that match its
                                         // source.
-                                        bool var = m_objNotesDBsrc.IsPrivateAddressBook;
+                                        bool isPrivateAddressBook = m_objNotesDBsrc.IsPrivateAddressBook;
                                         String src_nsftemplate = "";
-                                        if (var == true)
+                                        if (isPrivateAddressBook == true)
                                         { src_nsftemplate = "Names"; }
                                         else
                                         { src_nsftemplate = "DefaultMailTemplate"; }
@@ -381,7 +381,7 @@ namespace Split_NSF
                                         objMailDoc = objNotesView.GetFirstDocument();
 
                                         updateLabels();
-                                        dRow["Destination Folder Name"] = Path.GetFileNameWithoutExtension(dstNSFPath) + "\\" + retFolName(k);
+                                        dRow["Destination Folder Name"] = Path.GetFileNameWithoutExtension(dstNSFPath) + "\\" + retFolName(strFolder);
                                         while (iMailCnt < iTotMailCnt)
                                         {
                                             // The demo edition stops each folder after 15
@@ -485,7 +485,7 @@ namespace Split_NSF
                                                                             dRow["Added Mails"] = iAddedMails;
                                                                             objTable.Rows.Add(dRow);
                                                                             dRow = objTable.NewRow();
-                                                                            dRow["Source Folder Name"] = Path.GetFileNameWithoutExtension(p_srcNSFPath) + "\\" + retFolName(k);
+                                                                            dRow["Source Folder Name"] = Path.GetFileNameWithoutExtension(p_srcNSFPath) + "\\" + retFolName(strFolder);
                                                                             dRow["Total Mails"] = iTotMailCnt;
                                                                             // The new file goes in the same directory under the
                                                                             // same requested name. createEmptyNSFfile returns
@@ -493,9 +493,9 @@ namespace Split_NSF
                                                                             // file a distinct name.
                                                                             dstNSFPath = Path.GetDirectoryName(dstNSFPath);
 
-                                                                            var = m_objNotesDBsrc.IsPrivateAddressBook;
+                                                                            isPrivateAddressBook = m_objNotesDBsrc.IsPrivateAddressBook;
                                                                             src_nsftemplate = "";
-                                                                            if (var == true)
+                                                                            if (isPrivateAddressBook == true)
                                                                             { src_nsftemplate = "Names"; }
                                                                             else
                                                                             { src_nsftemplate = "DefaultMailTemplate"; }
@@ -544,7 +544,7 @@ namespace Split_NSF
                                             // and reused for every later document in that folder.
                                             if (iMailCnt == 0)
                                             {
-                                                objThreadParam.t_PutInFolder = k;
+                                                objThreadParam.t_PutInFolder = strFolder;
                                                 objregDom.InitFolderProperties(ref objThreadParam, ref DblFolderPath);
 
                                                 // The destination folder names "Sent", "Drafts" and
@@ -581,9 +581,9 @@ namespace Split_NSF
                                             // m_ifolcnt gets the value before the increment, while
                                             // the status update below is sent the value after it.
                                             m_ifolcnt = sentCnt++;
-                                            m_folder = k;
+                                            m_folder = strFolder;
                                             m_folPath = dstNSFPath;
-                                            this.SplitByFolder_eUpdateItemCount(sentCnt, retFolName(k), Path.GetFileName(dstNSFPath));
+                                            this.SplitByFolder_eUpdateItemCount(sentCnt, retFolName(strFolder), Path.GetFileName(dstNSFPath));
                                             // After the last document, the loop waits until every
                                             // queued copy has finished. Only then are the COM
                                             // references released, so no worker is still using a
