@@ -794,7 +794,7 @@ namespace Split_NSF
         public void AddMailToDest(object objThread)
         {
             int iCount = 0;
-            string f_dt = null;
+            string f_year = null;
             NotesDocument m_objDstDoc = null;
             NotesDatabase objNotesDBdst = null;
             try
@@ -806,9 +806,9 @@ namespace Split_NSF
                 lock (m_LockObject)
                 {
                     // Picks, or creates, the destination database for the document's year and
-                    // returns the year key in f_dt. It returns null when the year falls outside
+                    // returns the year key in f_year. It returns null when the year falls outside
                     // the chosen range, and the document is then skipped.
-                    objNotesDBdst = ReturnDatabase(objThread, ref iCount, ref f_dt);
+                    objNotesDBdst = ReturnDatabase(objThread, ref iCount, ref f_year);
                     if (objNotesDBdst != null)
                     {
                         if (objTParam.t_CurrentDoc != null)
@@ -819,7 +819,7 @@ namespace Split_NSF
                                 {
                                     try
                                     {
-                                        FileInfo fi = new FileInfo(m_yearandFileName[f_dt]);
+                                        FileInfo fi = new FileInfo(m_yearandFileName[f_year]);
                                         lock (fi)
                                         {
                                             try
@@ -840,7 +840,7 @@ namespace Split_NSF
                                                         // Records how many documents went into the file
                                                         // being closed, under that file's column, before the
                                                         // counter is reset for the new file.
-                                                        objDataRow[Path.GetFileNameWithoutExtension(m_yearandFileName[f_dt])] = m_yearandCountDict[f_dt];
+                                                        objDataRow[Path.GetFileNameWithoutExtension(m_yearandFileName[f_year])] = m_yearandCountDict[f_year];
                                                         m_ifileMailCnt = 0;
                                                         bool isPrivateAddressBook = m_objNotesDBsrc.IsPrivateAddressBook;
                                                         string strTemplateType = "";
@@ -858,15 +858,15 @@ namespace Split_NSF
                                                         // the same destination folder. Every later document
                                                         // for this year is routed to the new database
                                                         // through the three dictionaries updated below.
-                                                        m_destNsfPath = m_objregDom.createEmptyNSFfile("NSF_" + f_dt, m_DestinationPath, strTemplateType);
+                                                        m_destNsfPath = m_objregDom.createEmptyNSFfile("NSF_" + f_year, m_DestinationPath, strTemplateType);
                                                         // Each destination file gets its own column in the
                                                         // report table, so a year split across several files
                                                         // shows one count per file.
                                                         objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_destNsfPath));
                                                         objNotesDBdst = m_objregDom.initializeDB(m_destNsfPath);
-                                                        m_yearandFileName[f_dt] = m_destNsfPath;
-                                                        m_yearandNotesObjDict[f_dt] = objNotesDBdst;
-                                                        m_yearandCountDict[f_dt] = 0;
+                                                        m_yearandFileName[f_year] = m_destNsfPath;
+                                                        m_yearandNotesObjDict[f_year] = objNotesDBdst;
+                                                        m_yearandCountDict[f_year] = 0;
                                                     }
                                                 }
                                             }
@@ -1003,9 +1003,9 @@ namespace Split_NSF
                                         // The per-year count goes up only when a destination
                                         // document exists. It feeds the report and the rollover
                                         // bookkeeping.
-                                        iCount = m_yearandCountDict[f_dt];
+                                        iCount = m_yearandCountDict[f_year];
                                         iCount = iCount + 1;
-                                        m_yearandCountDict[f_dt] = iCount;
+                                        m_yearandCountDict[f_year] = iCount;
                                     }
                                     else
                                     {
@@ -1046,7 +1046,7 @@ namespace Split_NSF
         /// of range or setup fails. Failures are swallowed, and the out values still carry the year
         /// string.
         /// </summary>
-        public NotesDatabase ReturnDatabase(object objThread, ref int p_iMailCnt, ref string f_date)
+        public NotesDatabase ReturnDatabase(object objThread, ref int p_iMailCnt, ref string f_year)
         {
             ThreadParam objTParam = (ThreadParam)objThread;
             string strtPutFolder = objTParam.t_PutInFolder;
@@ -1248,10 +1248,10 @@ namespace Split_NSF
             {
                 // The year string is the dictionary key for the database, its count and its file
                 // name. It is also part of the destination file stem.
-                f_date = Convert.ToString(ldate.Year);
+                f_year = Convert.ToString(ldate.Year);
 
                 int year = ldate.Year;
-                if (f_date != "" || f_date!=null)
+                if (f_year != "" || f_year!=null)
                 {
                     // Both range ends are inclusive. A date that could not be read keeps
                     // DateTime's default, year 1, which falls outside any normal range and is
@@ -1260,10 +1260,10 @@ namespace Split_NSF
                     {
                         // One database per year is created lazily, on the first document of that
                         // year. Later documents reuse the cached database object.
-                        if (m_yearandNotesObjDict.ContainsKey(f_date))
+                        if (m_yearandNotesObjDict.ContainsKey(f_year))
                         {
-                            notesDBdst = m_yearandNotesObjDict[f_date];
-                            p_iMailCnt = m_yearandCountDict[f_date];
+                            notesDBdst = m_yearandNotesObjDict[f_year];
+                            p_iMailCnt = m_yearandCountDict[f_year];
                         }
                         else
                         {
@@ -1280,12 +1280,12 @@ namespace Split_NSF
                                 strTemplateType = "DefaultMailTemplate";
                             }
                             
-                            m_destNsfPath = m_objregDom.createEmptyNSFfile("NSF_" + f_date, m_DestinationPath, strTemplateType);
+                            m_destNsfPath = m_objregDom.createEmptyNSFfile("NSF_" + f_year, m_DestinationPath, strTemplateType);
                             notesDBdst = m_objregDom.initializeDB(m_destNsfPath);
-                            m_yearandNotesObjDict[f_date] = notesDBdst;
-                            m_yearandCountDict[f_date] = 0;
+                            m_yearandNotesObjDict[f_year] = notesDBdst;
+                            m_yearandCountDict[f_year] = 0;
                             objDataTable.Columns.Add(Path.GetFileNameWithoutExtension(m_destNsfPath));
-                            m_yearandFileName[f_date] = m_destNsfPath;
+                            m_yearandFileName[f_year] = m_destNsfPath;
                         }
                     }
                 }
